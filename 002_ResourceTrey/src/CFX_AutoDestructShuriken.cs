@@ -1,0 +1,33 @@
+using UnityEngine;
+using System.Collections;
+
+[RequireComponent(typeof(ParticleSystem))]
+public class CFX_AutoDestructShuriken : MonoBehaviour
+{
+	public bool OnlyDeactivate;
+
+	void OnEnable()
+	{
+		StartCoroutine("CheckIfAlive");
+	}
+
+
+	IEnumerator CheckIfAlive()
+	{
+		while (true)
+		{
+			// Polls twice a second, counting child systems, so removal can lag up to 0.5 s.
+			yield return new WaitForSeconds(0.5f);
+			if (!this.GetComponent<ParticleSystem>().IsAlive(true))
+			{
+				if (OnlyDeactivate)
+				{
+					this.gameObject.SetActive(false);
+				}
+				else
+					GameObject.Destroy(this.gameObject);
+				break;
+			}
+		}
+    }
+}

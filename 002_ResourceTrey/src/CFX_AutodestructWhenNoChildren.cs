@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CFX_AutodestructWhenNoChildren : MonoBehaviour
+{
+	void Update()
+	{
+		// Also fires on the first frame if spawned without children.
+		if(transform.childCount == 0) Destroy(gameObject);
+	}
+}

@@ -1,0 +1,132 @@
+using UnityEngine;
+using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+
+public class GameService : MonoBehaviour
+{
+    private static GameService _instance = null;
+
+    public static GameService instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                GameObject go = new GameObject("GameService");
+                go.AddComponent<GameService>();
+            }
+
+            return _instance;
+        }
+    }
+
+    // Use this for initialization
+    void Awake()
+    {
+        DontDestroyOnLoad(this);
+        _instance = this;
+    }
+
+    bool isLogin = false;
+
+    public void Connect()
+    {
+        PlayGamesClientConfiguration config = new PlayGamesClientConfiguration.Builder()
+            .Build();
+        PlayGamesPlatform.InitializeInstance(config);
+
+        PlayGamesPlatform.DebugLogEnabled = true;
+        PlayGamesPlatform.Activate();
+        Social.localUser.Authenticate((bool success) =>
+        {
+            OnGPGSConnected(success);
+        });
+    }
+
+    void OnGPGSConnected(bool isSucc)
+    {
+        if (isSucc)
+        {
+            EFDebug.Log("GPGS : Authenticated");
+
+            isLogin = true;
+
+            switch(batch)
+            {
+                case 1:
+                    Social.ShowAchievementsUI();
+                    break;
+
+                case 2:
+                    Social.ShowLeaderboardUI();
+                    break;
+            }
+
+            batch = 0;
+        }
+        else
+        {
+            EFDebug.Log("GPGS : Failed to authenticate");
+
+            isLogin = false;
+
+            if(batch != 0)
+            {
+                PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("CONNECT_FAIL"));
+            }
+        }
+    }
+
+    public bool isConnect()
+    {
+        return isLogin;
+    }
+
+    private int batch = 0;
+
+    public void ShowAchievement()
+    {
+        if (Social.localUser.authenticated == true)
+        {
+            EFDebug.Log("Player is logged in");
+        }
+        else
+        {
+            EFDebug.Log("Player is not logged in");
+
+            batch = 1;
+
+            Connect();
+        }
+        
+        Social.ShowAchievementsUI();
+    }
+
+    public void UnlockAchievement(string tag)
+    {
+        Social.ReportProgress(tag, 100, null);
+    }
+
+    public void ShowLeaderBoard()
+    {
+        if (Social.localUser.authenticated == true)
+        {
+            EFDebug.Log("Player is logged in");
+        }
+        else
+        {
+            batch = 2;
+
+            EFDebug.Log("Player is not logged in");
+
+            Connect();
+        }
+
+        Social.ShowLeaderboardUI();
+    }
+
+    public void SubmitScore(string tag, int score)
+    {
+        Social.ReportScore(score, tag, null);
+    }
+}

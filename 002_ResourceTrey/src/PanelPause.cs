@@ -1,0 +1,150 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class PanelPause : MonoBehaviour
+{
+    public Color disableColor;
+    public Color enableColor;
+
+    public Button btnBGM;
+    public Button btnSoundFX;
+
+    void Start()
+    {
+        UpdateButtons();
+    }
+
+    void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            // Escape is ignored while another popup sits over the pause menu, so it cannot close
+            // two panels at once.
+            if (!PlayManager.Instance.isPopup)
+            {
+                OnButtonContinue();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Only the normal color changes, so the button shows its state while its pressed and
+    /// highlighted colors stay as they are.
+    /// </summary>
+    public void UpdateButtons()
+    {
+        if (!TotalManager.instance.settingData.isBGM)
+        {
+            ColorBlock temp1 = btnBGM.colors;
+            temp1.normalColor = disableColor;
+            btnBGM.colors = temp1;
+        }
+        else
+        {
+            ColorBlock temp1 = btnBGM.colors;
+            temp1.normalColor = enableColor;
+            btnBGM.colors = temp1;
+        }
+
+        if (!TotalManager.instance.settingData.isSoundFX)
+        {
+            ColorBlock temp2 = btnSoundFX.colors;
+            temp2.normalColor = disableColor;
+            btnSoundFX.colors = temp2;
+        }
+        else
+        {
+            ColorBlock temp2 = btnSoundFX.colors;
+            temp2.normalColor = enableColor;
+            btnSoundFX.colors = temp2;
+        }
+    }
+
+    #region On Button
+
+    /// <summary>
+    /// The audio change is applied and shown before saving, so the setting takes effect even if the
+    /// save fails.
+    /// </summary>
+    public void OnButtonBGM()
+    {
+        if (TotalManager.instance.settingData.isBGM)
+        {
+            TotalManager.instance.settingData.isBGM = false;
+        }
+        else
+        {
+            TotalManager.instance.settingData.isBGM = true;
+        }
+
+        AudioManager.instance.SetEnableBG(TotalManager.instance.settingData.isBGM);
+        UpdateButtons();
+        TotalManager.instance.settingData.Save();
+    }
+
+    public void OnButtonSoundFX()
+    {
+        if (TotalManager.instance.settingData.isSoundFX)
+        {
+            TotalManager.instance.settingData.isSoundFX = false;
+        }
+        else
+        {
+            TotalManager.instance.settingData.isSoundFX = true;
+        }
+
+        AudioManager.instance.SetEnableFX(TotalManager.instance.settingData.isSoundFX);
+        UpdateButtons();
+        TotalManager.instance.settingData.Save();
+    }
+
+    /// <summary>
+    /// The panel is only deactivated, not destroyed, so it can be reused for the next pause.
+    /// </summary>
+    public void OnButtonContinue()
+    {
+        PlayManager.Instance.OnResumeGame();
+        this.gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// The retry flag must be set before the scene reloads so the new scene starts the game again.
+    /// </summary>
+    public void OnButtonRetry()
+    {
+        TotalManager.instance.reserveRetry = true;
+        SceneManager.LoadScene("SceneGame");
+    }
+
+    public void OnButtonNewGame()
+    {
+        // New game and exit differ only in that new game also sets the retry flag; both reset the
+        // streak.
+        CommonPopup popup = PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("NEW_GAME_ASK"));
+        popup.SetAction(() =>
+        {
+            TotalManager.instance.userData.curStreak = 0;
+            TotalManager.instance.userData.Save();
+
+            TotalManager.instance.reserveRetry = true;
+            PlayManager.Instance.GiveUpGame();
+            this.gameObject.SetActive(false);
+        }, true);
+    }
+
+    public void OnButtonExit()
+    {
+        CommonPopup popup = PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("ASK_EXIT_GAME"));
+        popup.SetAction(() =>
+        {
+            TotalManager.instance.userData.curStreak = 0;
+            TotalManager.instance.userData.Save();
+
+            PlayManager.Instance.GiveUpGame();
+            this.gameObject.SetActive(false);
+        }, true);
+    }
+
+    #endregion
+}
