@@ -97,7 +97,7 @@ public class AdBalloon : MonoBehaviour
 		}
 		else
 		{
-			PlayManager.Instance.ShowPopup("NO_ADS");
+			PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("NO_ADS"));
 		}
 	}
 

@@ -191,13 +191,18 @@ public class Block : MonoBehaviour {
 
     public void SetPosition(int _x, int _y)
     {
+        x = _x;
+        y = _y;
         gameObject.transform.SetParent(BoardManager.Instance.board.transform);
         gameObject.transform.position = BoardManager.Instance.blocksPosition[y, x];
         positionOri = gameObject.transform.position;
         BoardManager.Instance.blocks[y, x] = this;
+    }
 
-        x = _x;
-        y = _y;
+    // Unity sends a tap on the tile's collider here.
+    void OnMouseDown()
+    {
+        BoardManager.Instance.SelectBlock(this);
     }
 
     

@@ -27,7 +27,7 @@ public class Cheat : MonoBehaviour
     public void SkipAge()
     {
         // Moves on one age and starts again at landmark 0, then reloads the game scene.
-        if (TotalManager.instance.userData.curAge < Age.TYPE.MODERN)
+        if (TotalManager.instance.userData.curAge < Age.TYPE.SPACE_AGE)
         {
             TotalManager.instance.userData.curAge = ++TotalManager.instance.userData.curAge;
             TotalManager.instance.userData.curLandmark = 0;

@@ -42,6 +42,9 @@ public class IAPManager : MonoBehaviour
         apiMessageHandler = new ApiMessageHandler();
         apiMessageHandler.SetAppKey("YOUR_APP_ID", "YOUR_APP_KEY");
         apiMessageHandler.SetDebugMode(true);
+        string serverUrl = Environment.GetEnvironmentVariable("PAYMENT_SERVER_URL");
+        if (!string.IsNullOrEmpty(serverUrl))
+            apiMessageHandler.SetServerUrl(serverUrl);
     }
 
     private void OnBillingConnectFinishedAction(UM_BillingConnectionResult result) {

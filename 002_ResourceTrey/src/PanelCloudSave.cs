@@ -30,8 +30,8 @@ public class PanelCloudSave : MonoBehaviour
         int tAge = (int)TotalManager.instance.userData.curAge;
         int tLand = TotalManager.instance.userData.curLandmark;
         // Past the last age the display is capped at the final age with all 9 landmarks done.
-        if (tAge >= (int)Age.TYPE._2026) {
-            tAge = (int)Age.TYPE._2025;
+        if (tAge >= (int)Age.TYPE.MAX) {
+            tAge = (int)Age.TYPE.SPACE_AGE;
             tLand = 9;
         }
 
@@ -46,8 +46,8 @@ public class PanelCloudSave : MonoBehaviour
             JsonData mJsonData = JsonMapper.ToObject(mReader);
             tAge = (int)mJsonData["curAge"];
             tLand = (int)mJsonData["curLandmark"];
-            if (tAge >= (int)Age.TYPE._2026) {
-                tAge = (int)Age.TYPE._2025;
+            if (tAge >= (int)Age.TYPE.MAX) {
+                tAge = (int)Age.TYPE.SPACE_AGE;
                 tLand = 9;
             }
             int tScore = (int)mJsonData["totalScore"];
@@ -89,8 +89,8 @@ public class PanelCloudSave : MonoBehaviour
             EFDebug.Log("CB_FairebaseGetData : UploadCloudSave");
             int tAge = (int)TotalManager.instance.userData.curAge;
             int tLand = TotalManager.instance.userData.curLandmark;
-            if (tAge >= (int)Age.TYPE._2026) {
-                tAge = (int)Age.TYPE._2025;
+            if (tAge >= (int)Age.TYPE.MAX) {
+                tAge = (int)Age.TYPE.SPACE_AGE;
                 tLand = 9;
             }
             textServerData.text = TextLocalization.GetLocalText("AGE_" + tAge) + " " + tLand + " / 9"

@@ -207,7 +207,7 @@ public class PanelSetting : MonoBehaviour
             // Moving forward past the last language wraps to EN; moving back from the first wraps
             // to JP.
             code += 1;
-            if (code >= TextLocalization.LANGUAGE_CODE.LENGTH)
+            if (code >= TextLocalization.LANGUAGE_CODE.MAX)
             {
                 code = TextLocalization.LANGUAGE_CODE.EN;
             }

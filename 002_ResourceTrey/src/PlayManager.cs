@@ -299,6 +299,9 @@ public class PlayManager : MonoBehaviour
 			popup.SetAction (delegate() {
 				OnButtonReview ();
 			},true);
+		}else if (lastAttendTime.ToShortDateString () != curTime.ToShortDateString () && TotalManager.instance.settingData.isTuto) {
+			TotalManager.instance.userData.lastAttendanceTime = curTime;
+			Instantiate (dailyRewardUI, popupCanvas.transform);
 		}else if (attendTime.ToShortDateString () != curTime.ToShortDateString () && TotalManager.instance.settingData.isTuto) {
 			TotalManager.instance.userData.lastAttendanceTime2 = curTime;
 			Instantiate (attendRewardUI, popupCanvas.transform);
@@ -614,7 +617,7 @@ public class PlayManager : MonoBehaviour
 				_clearView.ShowBonusScore (result);
 			}else{
 				_clearView.SetMode(PanelClear.MODE.NO_PROFIT_GAME_CLEAR);
-				_clearView.SetScore (curScore);
+				_clearView.SetScore (curScore, 0, 0, 0, 0, false);
 			}
 			TotalManager.instance.mission.MissionPoint (result);
             TotalManager.instance.mission.Save();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using EF;
 using UnityEngine.SceneManagement;
 
 using System.Globalization;
@@ -54,7 +53,7 @@ public class TitleSceneManager : MonoBehaviour
     }
     public void Start()
     {
-        panelPolicy.SetActive(false);
+        panelPolicy.SetActive(!CheckPolicy());
 
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
