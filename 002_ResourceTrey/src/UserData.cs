@@ -10,7 +10,8 @@ public class UserData
     public enum ITEM { SHUFFLE, HINT, MAGIC, MAX }
 
     /// <summary>
-    /// Value read from the last save or cloud copy; Save always writes 2 regardless.
+    /// Version of the data in memory: 1 only as read from a version-1 save or cloud copy, which
+    /// lacks the second attendance fields; Init and Save make it 2.
     /// </summary>
     private int saveVer = 1;
 	
@@ -31,6 +32,7 @@ public class UserData
 
     public void Init()
     {
+        saveVer = 2;
         curAge = Age.TYPE.STONE_AGE;
         selectedAge = Age.TYPE.STONE_AGE;
         curLandmark = 0;
@@ -101,6 +103,7 @@ public class UserData
 	public void Save( )
 	{
         // Always stamps version 2 because every later field below is written too.
+        saveVer = 2;
         ES2Save<int> ( "saveVer", 2 );
         ES2Save<int>( "curAge", (int)curAge );
         ES2Save<int>( "selectedAge", ( int )selectedAge );

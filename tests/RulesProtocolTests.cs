@@ -1,0 +1,108 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using ApiProtocol;
+using ApiProtocol.Client;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The payment protocol through the real client, against the payment server on a loopback port.</summary>
+public class RulesProtocolTests : World
+{
+    class Runner : MonoBehaviour { }
+
+    readonly string url = "http://127.0.0.1:" + FreePort() + "/";
+
+    static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    // Set up as IAPManager.Init does, pointed at this test's server.
+    ApiMessageHandler Client(string appKey = PaymentServer.DefaultAppKey, string page = "Protocol.aspx")
+    {
+        var handler = new ApiMessageHandler();
+        handler.SetAppKey(PaymentServer.DefaultAppId, appKey);
+        handler.SetServerUrl(url + page);
+        return handler;
+    }
+
+    // Runs the request's coroutine on a behaviour, frame by frame, until its callback comes.
+    static (ApiResult result, N notify) Run<N>(Func<Action<ApiResult, N>, IEnumerator> request) where N : BaseNotify
+    {
+        (ApiResult, N)? answer = null;
+        new GameObject("runner").AddComponent<Runner>().StartCoroutine(request((r, n) => answer = (r, n)));
+        var clock = Stopwatch.StartNew();
+        while (answer == null && clock.Elapsed < TimeSpan.FromSeconds(20))
+        {
+            Engine.Frame();
+            Thread.Sleep(2);
+        }
+        Assert.True(answer.HasValue, "no answer within 20 s");
+        return answer.Value;
+    }
+
+    [Fact]
+    public void OrderThenCompleteRoundTrips()
+    {
+        using (PaymentServer.Start(url))
+        {
+            var client = Client();
+            var order = Run<ApiPayOrderNotify>(cb => client.ApiPayOrder(
+                new ApiPayOrderRequest { product_id = "coin_pack", store_type = STORE_TYPE.GPS, user_id = "u1" }, cb));
+            Assert.True(order.result.IsSuccess());
+            Assert.False(string.IsNullOrEmpty(order.notify.order_id));
+
+            var done = Run<ApiPayCompleteNotify>(cb => client.ApiPayComplete(
+                new ApiPayCompleteRequest { order_id = order.notify.order_id, receipt = "r", signature = "s" }, cb));
+            Assert.True(done.result.IsSuccess());
+            Assert.Equal((int)ErrorType.NoError, done.result.code);
+            Assert.NotNull(done.notify);
+        }
+    }
+
+    [Fact]
+    public void ErrorAnswersReachTheCallbackAsFailures()
+    {
+        using (PaymentServer.Start(url))
+        {
+            // The server's own error code comes through.
+            var unknown = Run<ApiPayCompleteNotify>(cb => Client().ApiPayComplete(
+                new ApiPayCompleteRequest { order_id = "no-such-order" }, cb));
+            Assert.False(unknown.result.success);
+            Assert.Equal(PaymentServer.ErrorUnknownOrder, unknown.result.code);
+            Assert.Null(unknown.notify);
+
+            // A request under the wrong app key is refused.
+            var wrongKey = Run<ApiPayOrderNotify>(cb => Client("NOT_THE_KEY").ApiPayOrder(
+                new ApiPayOrderRequest { product_id = "coin_pack" }, cb));
+            Assert.False(wrongKey.result.success);
+            Assert.NotEqual((int)ErrorType.NoError, wrongKey.result.code);
+            Assert.Null(wrongKey.notify);
+
+            // An answer that does not decode (no protocol page there) is a data error, not a success.
+            var garbled = Run<ApiPayOrderNotify>(cb => Client(page: "Other.aspx").ApiPayOrder(
+                new ApiPayOrderRequest { product_id = "coin_pack" }, cb));
+            Assert.False(garbled.result.success);
+            Assert.Equal((int)ErrorType.DataBase_Error, garbled.result.code);
+            Assert.Null(garbled.notify);
+        }
+    }
+
+    [Fact]
+    public void NetworkErrorGivesTimeOutCode()
+    {
+        PaymentServer.Start(url).Dispose(); // stopped: nothing listens there now
+        var answer = Run<ApiPayOrderNotify>(cb => Client().ApiPayOrder(new ApiPayOrderRequest { product_id = "coin_pack" }, cb));
+        Assert.False(answer.result.success);
+        Assert.Equal((int)ErrorType.WebRequest_TimeOut, answer.result.code);
+        Assert.Null(answer.notify);
+    }
+}
