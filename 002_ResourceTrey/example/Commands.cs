@@ -23,9 +23,20 @@ public static class Commands
     /// <summary>Runs one command line and returns what it prints.</summary>
     public static string Run(string line)
     {
-        var w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        try { return Execute(line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries)); }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is OverflowException)
+        {
+            return "bad command: " + line.Trim() + " (" + e.Message + ")\n";
+        }
+    }
+
+    static string Execute(string[] w)
+    {
         if (w.Length == 0) return "";
         string arg = w.Length > 1 ? w[1] : null, output = "";
+        var choices = new Dictionary<string, string[]> { ["swipe"] = new[] { "left", "right" }, ["focus"] = new[] { "on", "off" },
+            ["net"] = new[] { "on", "off" }, ["ads"] = new[] { "on", "off" } };
+        if (choices.TryGetValue(w[0], out var allowed) && !allowed.Contains(arg)) return w[0] + " " + string.Join("|", allowed) + "\n";
         switch (w[0])
         {
             case "wait": Wait(Num(arg)); return "";
@@ -155,6 +166,8 @@ public static class Commands
     {
         var snap = Find<ScrollSnapRect>();
         if (snap == null) return "no age pages\n";
+        // The event system sends no drag to a swiper that is switched off (during a game).
+        if (!snap.enabled) return "";
         // A finger moving left shows the next page.
         var data = new PointerEventData(null) { position = new Vector2(500, 800) };
         snap.OnBeginDrag(data);

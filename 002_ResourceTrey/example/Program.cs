@@ -19,6 +19,8 @@ public static class Program
             string url = "http://127.0.0.1:" + port + "/";
             server = PaymentServer.Start(url);
             Environment.SetEnvironmentVariable("PAYMENT_SERVER_URL", url + "Protocol.aspx");
+            // One request before the game's first, so the server's first answer is not slow.
+            try { new System.Net.Http.HttpClient().GetAsync(url + "Protocol.aspx").Wait(5000); } catch (Exception) { }
             Console.Error.WriteLine("payment server stand-in on " + url);
         }
 

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// The age pages' swiper: a swipe to the left or right moves the ScrollRect's content one page,
-/// and the page the player's swipe reaches selects its age.
+/// and the page that the player's swipe or NextScreen reaches selects its age.
 /// </summary>
 public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
 {
@@ -39,6 +39,7 @@ public class ScrollSnapRect : MonoBehaviour, IBeginDragHandler, IEndDragHandler
     public void NextScreen()
     {
         SetPage(curPage + 1, true);
+        PlayManager.Instance.SelectAge((Age.TYPE)curPage);
     }
 
     void Update()

@@ -122,8 +122,9 @@ namespace UnityEngine
                 foreach (var b in behaviours.ToArray())
                     if (!b.started && b.live) { b.started = any = true; Call(b, "Start"); }
             }
-            foreach (var b in behaviours.ToArray())
-                if (b.started && b.live) Call(b, "Update");
+            // A behaviour switched on during the Update pass waits for the next frame's.
+            foreach (var b in behaviours.Where(b => b.started && b.live).ToArray())
+                if (b.live) Call(b, "Update");
             RunCoroutines(false);
             foreach (var a in animators.ToArray()) a.Tick();
             foreach (var b in behaviours.ToArray())
