@@ -47,6 +47,7 @@ public class AgeManager : MonoBehaviour {
 
 	public void SelectAgePage(Age.TYPE _age,bool isPlaySound = false){
 		swiper.SetPage ((int)_age, false);
+		ReInfoAge (isPlaySound);
 	}
 
 	/// <summary>
