@@ -168,9 +168,9 @@ public class RulesDataTests : World
     [Fact]
     public void CloudCopyRoundTripsAndIsSaved()
     {
-        Filled().Save();
-        var source = new UserData();
-        source.Load();
+        // The copy made in the same session as the first save, before any restart.
+        var source = Filled();
+        source.Save();
 
         string copy = source.GetCloudSaveData();
         var target = new UserData();
