@@ -28,7 +28,9 @@ public class SettingData  {
 
     public void Load()
     {
-        if (ES2.Exists("mission.dat"))
+        // The settings' own file holds the language tag from the first start on, so a setting's
+        // tag tells whether the settings were ever saved.
+        if (ES2.Exists("setting.dat?tag=isBGM"))
         {
             isBGM = ES2Load<bool>("isBGM");
             isSoundFX = ES2Load<bool>("isSoundFX");

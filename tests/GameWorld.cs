@@ -1,0 +1,159 @@
+using System;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Base of the job tests: the start example's scenes driven by its own commands (Commands.Run), as a
+/// player runs the game.
+/// </summary>
+public abstract class GameWorld : World
+{
+    static readonly int scorePerMatch = Define.SCORE_PER_MATCH;
+    static string paymentUrl;
+
+    protected GameWorld()
+    {
+        // A new app process starts with the game's statics as loaded; the cheat and the ad counter change them.
+        Define.SCORE_PER_MATCH = scorePerMatch;
+        PlayManager.curCountAd = 0;
+        AdsManager.onRewardAds = IAPManager.OnPurchaseResult = IAPManager.OnRestoreResult = null;
+        // Handlers of earlier tests' (destroyed) objects are left on static events: the ad plug-in's
+        // and the game's own; a new process starts with them empty.
+        foreach (var f in typeof(IronSourceEvents).GetFields()) Empty(f);
+        foreach (var (type, name) in new[] { (typeof(FaceBookManager), "ActionFacebookLogin"), (typeof(FirebaseManager), "ActionFirebaseLogin"),
+            (typeof(FirebaseManager), "ActionFirebaseGetData"), (typeof(FirebaseManager), "ActionFirebaseSetData"), (typeof(Age), "ActionUpgrade") })
+            Empty(type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic));
+    }
+
+    static void Empty(FieldInfo f)
+    {
+        var args = f.FieldType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+        f.SetValue(null, Expression.Lambda(f.FieldType, Expression.Empty(), args).Compile());
+    }
+
+    protected static string Run(params string[] lines) => string.Concat(lines.Select(Commands.Run));
+
+    /// <summary>The newest active component of the type (the top-most popup).</summary>
+    protected static T Find<T>() where T : Component => (T)Commands.Newest(typeof(T));
+
+    protected static UserData User => TotalManager.instance.userData;
+    protected static PlayManager Play => PlayManager.Instance;
+    protected static string Local(string tag) => TextLocalization.GetLocalText(tag);
+    protected static string PopupText => Find<CommonPopup>()?.content.text;
+    protected static int Left => BoardManager.Instance.blocks.Cast<Block>().Count(b => b != null);
+    protected static int Num(Text t) => int.Parse(t.text.Replace(",", ""));
+
+    /// <summary>
+    /// Runs frames until done; gives up when both that much game time and that much real time (for
+    /// answers over the network, which then get a millisecond a frame) have passed.
+    /// </summary>
+    protected static void WaitFor(Func<bool> done, float seconds = 20)
+    {
+        var real = System.Diagnostics.Stopwatch.StartNew();
+        for (double t = 0; !done(); t += Time.unscaledDeltaTime)
+        {
+            Assert.True(t < seconds || real.Elapsed.TotalSeconds < seconds, "waited " + seconds + " s in vain");
+            Engine.Frame();
+            if (t >= seconds) Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>The logo, then the title scene.</summary>
+    protected static void Launch(int seed = 1)
+    {
+        UnityEngine.Random.InitState(seed);
+        Scenes.Start();
+        Wait(5);
+    }
+
+    /// <summary>The start button: the game scene's menu.</summary>
+    protected static void ToMenu(int seed = 1)
+    {
+        Launch(seed);
+        Run("press TitleSceneManager.OnStartGame");
+        Wait(2);
+    }
+
+    protected static void Cheat(params string[] methods)
+    {
+        foreach (var m in methods)
+        {
+            Run("press PlayManager.ShowCheat", "press Cheat." + m);
+            Wait(1);
+        }
+        if (Find<Cheat>() != null) Run("press Cheat.Close");
+    }
+
+    /// <summary>The start button of the menu; the first game's tutorial and the streak notice are closed.</summary>
+    protected static void StartRound()
+    {
+        Run("press PlayManager.OnGameStart");
+        Wait(1);
+        if (Find<PanelTutorial>() != null) Run("press PanelTutorial.OnButtonClose");
+        if (Find<CommonPopup>() != null) Run("press CommonPopup.OnButtonOK");
+        WaitFor(() => Play.state == PlayManager.STATE.PLAY, 5);
+        Wait(0.1f);
+    }
+
+    /// <summary>Taps the first joinable pair found row by row; false when the board has none.</summary>
+    protected static bool MatchPair()
+    {
+        var board = BoardManager.Instance;
+        var left = board.blocks.Cast<Block>().Where(b => b != null).ToList();
+        foreach (var a in left)
+            foreach (var b in left)
+                if (a != b && a.pairKey == b.pairKey && board.CanJoin(a, b))
+                {
+                    Run("tap " + a.y + " " + a.x, "tap " + b.y + " " + b.x);
+                    return true;
+                }
+        return false;
+    }
+
+    /// <summary>Plays to the last pair; with no move left, shuffles by item on the no-more-moves panel.</summary>
+    protected static void ClearBoard()
+    {
+        for (int i = 0; i < 100 && Left > 0; i++)
+            if (!MatchPair())
+            {
+                Wait(1);
+                Run("press NoMoreMoves.OnShuffleWithItem");
+            }
+        Assert.Equal(0, Left);
+    }
+
+    /// <summary>The clear panel once its score has been counted.</summary>
+    protected static PanelClear Cleared()
+    {
+        WaitFor(() => Find<PanelClear>() != null, 30);
+        Wait(0.1f);
+        var clear = Find<PanelClear>();
+        WaitFor(() => clear.panelButtons.activeSelf, 10);
+        return clear;
+    }
+
+    /// <summary>The payment server stand-in, started as the example's Program does when PAYMENT_SERVER_URL is unset.</summary>
+    protected static void PaymentServerUp()
+    {
+        if (paymentUrl == null)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            paymentUrl = "http://127.0.0.1:" + port + "/";
+            PaymentServer.Start(paymentUrl);
+            // One request first, so that the server's first answer to the game is not slow.
+            try { new System.Net.Http.HttpClient().GetAsync(paymentUrl + "Protocol.aspx").Wait(5000); } catch (Exception) { }
+        }
+        Environment.SetEnvironmentVariable("PAYMENT_SERVER_URL", paymentUrl + "Protocol.aspx");
+    }
+}
