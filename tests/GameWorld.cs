@@ -24,6 +24,8 @@ public abstract class GameWorld : World
         // A new app process starts with the game's statics as loaded; the cheat and the ad counter change them.
         Define.SCORE_PER_MATCH = scorePerMatch;
         PlayManager.curCountAd = 0;
+        // Every run of the game points at the payment server stand-in, never at the host the code names.
+        PaymentServerUp();
         AdsManager.onRewardAds = IAPManager.OnPurchaseResult = IAPManager.OnRestoreResult = null;
         // Handlers of earlier tests' (destroyed) objects are left on static events: the ad plug-in's
         // and the game's own; a new process starts with them empty.

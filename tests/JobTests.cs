@@ -343,7 +343,6 @@ public class JobTests : GameWorld
     [Fact]
     public void J10_ShopPricesNoAdsAndRestore()
     {
-        PaymentServerUp();
         ToMenu(10);
         Run("press PlayManager.OnButtonShop");
         Wait(1);
@@ -613,7 +612,6 @@ public class JobTests : GameWorld
     [Fact]
     public void J19_PaymentProtocolThroughTheShop()
     {
-        PaymentServerUp();
         ToMenu(19);
         Run("press PlayManager.OnButtonShop");
         Wait(1);
@@ -649,7 +647,6 @@ public class JobTests : GameWorld
     [Fact]
     public void J20_EffectsRunOnANotchedPhone()
     {
-        PaymentServerUp();
         SystemInfo.deviceModel = "iPhone10,3";
         Launch(20);
         var cloud = Find<Cloud>().cloud.transform;
