@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
@@ -17,7 +15,7 @@ using Object = UnityEngine.Object;
 public abstract class GameWorld : World
 {
     static readonly int scorePerMatch = Define.SCORE_PER_MATCH;
-    static string paymentUrl;
+    static PaymentServer paymentServer;
 
     protected GameWorld()
     {
@@ -142,20 +140,10 @@ public abstract class GameWorld : World
         return clear;
     }
 
-    /// <summary>The payment server stand-in, started as the example's Program does when PAYMENT_SERVER_URL is unset.</summary>
-    protected static void PaymentServerUp()
+    /// <summary>The payment server stand-in, started once as the example's Program starts it.</summary>
+    static void PaymentServerUp()
     {
-        if (paymentUrl == null)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            paymentUrl = "http://127.0.0.1:" + port + "/";
-            PaymentServer.Start(paymentUrl);
-            // One request first, so that the server's first answer to the game is not slow.
-            try { new System.Net.Http.HttpClient().GetAsync(paymentUrl + "Protocol.aspx").Wait(5000); } catch (Exception) { }
-        }
-        Environment.SetEnvironmentVariable("PAYMENT_SERVER_URL", paymentUrl + "Protocol.aspx");
+        if (paymentServer == null)
+            paymentServer = Program.StartPaymentServer();
     }
 }

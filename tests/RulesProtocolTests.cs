@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using ApiProtocol;
 using ApiProtocol.Client;
@@ -14,16 +12,7 @@ public class RulesProtocolTests : World
 {
     class Runner : MonoBehaviour { }
 
-    readonly string url = "http://127.0.0.1:" + FreePort() + "/";
-
-    static int FreePort()
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
-    }
+    readonly string url = PaymentServer.FreeLoopbackUrl();
 
     // Set up as IAPManager.Init does, pointed at this test's server.
     ApiMessageHandler Client(string appKey = PaymentServer.DefaultAppKey, string page = "Protocol.aspx")

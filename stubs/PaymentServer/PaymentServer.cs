@@ -48,6 +48,18 @@ public sealed class PaymentServer : IDisposable
         return server;
     }
 
+    /// <summary>
+    /// A url on a free loopback port, e.g. http://127.0.0.1:40123/.
+    /// </summary>
+    public static string FreeLoopbackUrl()
+    {
+        var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return "http://127.0.0.1:" + port + "/";
+    }
+
     public void Dispose()
     {
         listener.Close();
