@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Linq.Expressions;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,29 +12,12 @@ using Object = UnityEngine.Object;
 /// </summary>
 public abstract class GameWorld : World
 {
-    static readonly int scorePerMatch = Define.SCORE_PER_MATCH;
     static PaymentServer paymentServer;
 
     protected GameWorld()
     {
-        // A new app process starts with the game's statics as loaded; the cheat and the ad counter change them.
-        Define.SCORE_PER_MATCH = scorePerMatch;
-        PlayManager.curCountAd = 0;
         // Every run of the game points at the payment server stand-in, never at the host the code names.
         PaymentServerUp();
-        AdsManager.onRewardAds = IAPManager.OnPurchaseResult = IAPManager.OnRestoreResult = null;
-        // Handlers of earlier tests' (destroyed) objects are left on static events: the ad plug-in's
-        // and the game's own; a new process starts with them empty.
-        foreach (var f in typeof(IronSourceEvents).GetFields()) Empty(f);
-        foreach (var (type, name) in new[] { (typeof(FaceBookManager), "ActionFacebookLogin"), (typeof(FirebaseManager), "ActionFirebaseLogin"),
-            (typeof(FirebaseManager), "ActionFirebaseGetData"), (typeof(FirebaseManager), "ActionFirebaseSetData"), (typeof(Age), "ActionUpgrade") })
-            Empty(type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic));
-    }
-
-    static void Empty(FieldInfo f)
-    {
-        var args = f.FieldType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-        f.SetValue(null, Expression.Lambda(f.FieldType, Expression.Empty(), args).Compile());
     }
 
     protected static string Run(params string[] lines) => string.Concat(lines.Select(Commands.Run));
