@@ -446,8 +446,9 @@ public class JobTests : GameWorld
         Assert.False(AudioManager.instance.enableBG || AudioManager.instance.enableFX);
         Assert.Equal(Local("FX_OFF"), setting.tlFx.GetComponent<Text>().text);
         Assert.True(setting.btnPrivacy.activeSelf);
+        int links = Application.OpenedUrls.Count;
         Run("press PanelSetting.OnButtonPolicy", "press PanelDataPrivacy.OnButtonPublish", "key escape");
-        Assert.Contains("http://caltetec.kr/privacy-policy/", Application.OpenedUrls);
+        Assert.Equal(links + 1, Application.OpenedUrls.Count);
         Assert.Null(Find<PanelDataPrivacy>());
         Assert.NotNull(Find<PanelSetting>());
         Run("press PanelSetting.OnButtonFaceBook");

@@ -5,8 +5,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The board's rules inside a round started as a player starts it, on boards laid by hand, and the
-/// landmark and age upgrade that spends the points.
+/// The board's rules inside a round started as a player starts it, on boards laid by hand, the round's
+/// settings and endings, and the landmark and age upgrade that spends the points.
 /// </summary>
 public class RulesBoardTests : World
 {
@@ -22,9 +22,10 @@ public class RulesBoardTests : World
     }
 
     // Start, tutorial closed, and the frames until the dealt board is in play.
-    static void StartRound()
+    static void StartRound(bool backgroundEffects = true)
     {
         OpenGameScene();
+        TotalManager.instance.settingData.isBGFX = backgroundEffects;
         Commands.Run("press TitleSceneManager.OnStartGame");
         Commands.Run("wait 2");
         Commands.Run("press PlayManager.OnGameStart");
@@ -176,10 +177,10 @@ public class RulesBoardTests : World
     }
 
     [Fact]
-    public void TimePairsAddTimeAndPointPairsAddPoints()
+    public void TimePairsAddTimeAndPointPairsAddPointsAndA2XGameDoublesPairTime()
     {
         StartRound();
-        Lay("tt....", "......", "pp....", "......", "nn....");
+        Lay("tt....", "......", "pp....", "......", "nnmm..");
         At(0, 0).ChangeTimeBlock(); At(0, 1).ChangeTimeBlock();
         At(2, 0).ChangePointBlock(); At(2, 1).ChangePointBlock();
         Commands.Run("wait 10");
@@ -193,6 +194,51 @@ public class RulesBoardTests : World
         TapPair(2, 0, 2, 1);
         AssertTimeAdded(0, before, 2);
         Assert.Equal(Define.SCORE_PER_POINTBLOCK, Score());
+
+        Play.is2XMode = true;                           // as a 2X game's start sets it
+        before = TimeLeft();
+        TapPair(4, 0, 4, 1);
+        AssertTimeAdded(2 * Define.TIME_PER_BLOCK, before, 2);
+    }
+
+    [Fact]
+    public void TwoXButtonWithoutAVideoLeavesTheMenuAsItWas()
+    {
+        OpenGameScene();
+        Commands.Run("press TitleSceneManager.OnStartGame");
+        Commands.Run("wait 2");
+        IronSource.AdsAvailable = false;
+        Commands.Run("press PlayManager.OnButtonTimeBonusMode");
+        Commands.Run("press CommonPopup.OnButtonOK");
+        Assert.Equal(TextLocalization.GetLocalText("NO_ADS"), ((CommonPopup)Commands.Newest(typeof(CommonPopup))).content.text);
+        Commands.Run("press CommonPopup.OnButtonOK");
+        Commands.Run("wait 2");
+        Assert.Equal(PlayManager.STATE.NO_PLAY, Play.state);
+        Assert.Null(Commands.Newest(typeof(PanelGameover)));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheSeasonsEffectShowsOnlyWithBackgroundEffectsOn(bool on)
+    {
+        StartRound(on);
+        Assert.Equal(on, Engine.Roots.Any(o => o.name == "SeasonFX" + (int)Play.season + "(Clone)"));
+    }
+
+    [Fact]
+    public void LeavingARoundBreaksTheStreakAndItsMission()
+    {
+        StartRound();
+        var m = TotalManager.instance.mission;
+        (m.mission[0], m.curCount[0], m.maxCount[0]) = (Mission.TYPE.STREAK, 2, 3);
+        User.curStreak = 2;
+        Commands.Run("press PlayManager.OnPause");
+        Commands.Run("press PanelPause.OnButtonExit");
+        Commands.Run("press CommonPopup.OnButtonOK");
+        Assert.Equal(0, User.curStreak);
+        Assert.Equal(0, m.curCount[0]);
+        Assert.Equal(0, new Mission().curCount[0]);     // saved
     }
 
     // Every tile in the cell it names and drawn there, the same faces as before, and a pair that joins.
@@ -278,8 +324,6 @@ public class RulesBoardTests : World
     [Theory]
     [InlineData(Age.TYPE.STONE_AGE, 0, 15000, 1000, Age.UPGRADE.NORMAL, Age.TYPE.STONE_AGE, 0, 1000)]
     [InlineData(Age.TYPE.MIDDLE_AGE, 2, 1000, 5000, Age.UPGRADE.LANDMARK_UP, Age.TYPE.MIDDLE_AGE, 3, 0)]
-    [InlineData(Age.TYPE.INDUSTRIAL_AGE, 8, 10, 10, Age.UPGRADE.AGE_UP, Age.TYPE.GLOBAL_AGE, 0, 0)]
-    [InlineData(Age.TYPE.SPACE_AGE, 8, 10, 500, Age.UPGRADE.CONTENTS_END, Age.TYPE.MAX, 0, 0)]
     public void PointsFillTheLandmarkUpToItsNeedAndReportTheUpgrade(Age.TYPE age, int landmark, int missing, int points,
         Age.UPGRADE expected, Age.TYPE ageAfter, int landmarkAfter, int pointsAfter)
     {

@@ -86,6 +86,31 @@ public class RulesDataTests : World
     }
 
     [Fact]
+    public void PointCardsPickedWithOneMorePayTheirSumOnce()
+    {
+        UnityEngine.Random.InitState(1);
+        Scenes.Start();
+        Commands.Run("wait 5");
+        TotalManager.instance.settingData.isTuto = true;    // a returning player: the day's cards come first
+        Commands.Run("press TitleSceneManager.OnStartGame");
+        Commands.Run("wait 4");
+        var panel = (PanelDailyReward)Commands.Newest(typeof(PanelDailyReward));
+        for (int i = 0; i < panel.rewardCards.Length; i++)
+            panel.rewardCards[i].GetComponent<RewardCard>().SetReward(new RewardTable(RewardCard.Reward.POINT, 100 + 50 * i));
+        Commands.Run("press PanelDailyReward.OnButtonSelectCard 0");
+        Assert.True(panel.btnRewardOneMore.activeSelf);
+        Commands.Run("press PanelDailyReward.OnButtonGetOneMore");
+        Commands.Run("wait 3");
+        Commands.Run("press PanelDailyReward.OnButtonSelectCard 1");
+        Assert.False(panel.btnRewardOneMore.activeSelf);
+        Commands.Run("press PanelDailyReward.OnButtonGetReward");
+        Commands.Run("wait 5");
+        Commands.Run("press PanelClear.OnGainPoint");
+        Commands.Run("wait 4");
+        Assert.Equal(250, TotalManager.instance.userData.curLandmarkPoint);
+    }
+
+    [Fact]
     public void TimeAttackCountsOnlyInsideItsWindow()
     {
         var m = new Mission { minTimeAttack = 40 };

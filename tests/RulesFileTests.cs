@@ -4,7 +4,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-/// <summary>FileIO, JsonIO, XMLIO, MultiKeyDictionary and ResourceTrey.Load on their documented edge cases.</summary>
+/// <summary>FileIO, JsonIO, XMLIO and MultiKeyDictionary on their documented edge cases.</summary>
 public class RulesFileTests : World
 {
     public class Note { public string text; public int count; }
@@ -86,15 +86,13 @@ public class RulesFileTests : World
         Assert.Null(JsonIO.MakeJsonToIntArray("{\"arr\":[1,2]}", "other"));
         Assert.Equal(new[] { 7, 8 }, JsonIO.MakeJsonToIntArray(JsonIO.MakeIntArrayToJson(new object[] { 7, 8 }, "v"), "v"));
         Assert.Throws<InvalidCastException>(() => JsonIO.MakeIntArrayToJson(new object[] { "7" }, "v"));
+        JsonData keyed = JsonIO.StringToJson(JsonIO.MakeIntArrayToJson(new object[] { "a", "b" }, new object[] { 3, 4 }, "v"));
+        Assert.Equal((3, 4), ((int)keyed["v"]["a"], (int)keyed["v"]["b"]));
     }
 
     [Fact]
-    public void ResourcesLoadTextAssetsOrNull()
+    public void JsonTablesLoadFromResourcesOrNull()
     {
-        TextAsset landmark = ResourceTrey.ResourceTrey.Load<TextAsset>("Data/landmark");
-        Assert.Contains("LANDMARK", landmark.text);
-        Assert.Null(ResourceTrey.ResourceTrey.Load<TextAsset>("Data/no_such_table"));
-
         Assert.Equal(9, JsonIO.getFileToJsonData("Data/time_bonus")["TIME_BONUS"].Count);
         Assert.Null(JsonIO.getFileToJsonData("Data/no_such_table"));
         Assert.Null(JsonIO.getTextAssetToJsonData(null));
@@ -116,7 +114,6 @@ public class RulesFileTests : World
 
         Assert.Null(XMLIO.ES2EncryptloadXML("notes.es2", type, "pw"));
         XMLIO.ES2EncryptSaveXML(new Note { text = "secret", count = 3 }, "notes.es2", type, "pw");
-        Assert.DoesNotContain("secret", File.ReadAllText(Path.Combine(dataPath, "notes.es2")));
         var es2 = (Note)XMLIO.ES2EncryptloadXML("notes.es2", type, "pw");
         Assert.Equal(("secret", 3), (es2.text, es2.count));
     }

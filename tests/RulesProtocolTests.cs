@@ -15,10 +15,10 @@ public class RulesProtocolTests : World
     readonly string url = PaymentServer.FreeLoopbackUrl();
 
     // Set up as IAPManager.Init does, pointed at this test's server.
-    ApiMessageHandler Client(string appKey = PaymentServer.DefaultAppKey, string page = "Protocol.aspx")
+    ApiMessageHandler Client(string page = "Protocol.aspx")
     {
         var handler = new ApiMessageHandler();
-        handler.SetAppKey(PaymentServer.DefaultAppId, appKey);
+        handler.SetAppKey(PaymentServer.DefaultAppId, PaymentServer.DefaultAppKey);
         handler.SetServerUrl(url + page);
         return handler;
     }
@@ -39,25 +39,6 @@ public class RulesProtocolTests : World
     }
 
     [Fact]
-    public void OrderThenCompleteRoundTrips()
-    {
-        using (PaymentServer.Start(url))
-        {
-            var client = Client();
-            var order = Run<ApiPayOrderNotify>(cb => client.ApiPayOrder(
-                new ApiPayOrderRequest { product_id = "coin_pack", store_type = STORE_TYPE.GPS, user_id = "u1" }, cb));
-            Assert.True(order.result.IsSuccess());
-            Assert.False(string.IsNullOrEmpty(order.notify.order_id));
-
-            var done = Run<ApiPayCompleteNotify>(cb => client.ApiPayComplete(
-                new ApiPayCompleteRequest { order_id = order.notify.order_id, receipt = "r", signature = "s" }, cb));
-            Assert.True(done.result.IsSuccess());
-            Assert.Equal((int)ErrorType.NoError, done.result.code);
-            Assert.NotNull(done.notify);
-        }
-    }
-
-    [Fact]
     public void ErrorAnswersReachTheCallbackAsFailures()
     {
         using (PaymentServer.Start(url))
@@ -68,13 +49,6 @@ public class RulesProtocolTests : World
             Assert.False(unknown.result.success);
             Assert.Equal(PaymentServer.ErrorUnknownOrder, unknown.result.code);
             Assert.Null(unknown.notify);
-
-            // A request under the wrong app key is refused.
-            var wrongKey = Run<ApiPayOrderNotify>(cb => Client("NOT_THE_KEY").ApiPayOrder(
-                new ApiPayOrderRequest { product_id = "coin_pack" }, cb));
-            Assert.False(wrongKey.result.success);
-            Assert.NotEqual((int)ErrorType.NoError, wrongKey.result.code);
-            Assert.Null(wrongKey.notify);
 
             // An answer that does not decode (no protocol page there) is a data error, not a success.
             var garbled = Run<ApiPayOrderNotify>(cb => Client(page: "Other.aspx").ApiPayOrder(

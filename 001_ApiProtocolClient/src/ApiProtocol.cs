@@ -31,11 +31,6 @@ namespace ApiProtocol
         public string message;
         public string data;
 
-        // For JsonUtility.FromJson.
-        private ApiResult()
-        {
-        }
-
         public ApiResult(int code, string message)
         {
             this.success = code == (int)ErrorType.NoError;

@@ -411,7 +411,9 @@ public static class Scenes
             Add<Animator>(card.gameObject);
             card.rewatdType = r.Item1; card.value = r.Item2; card.day = i + 1;
             Label("textDay", card.gameObject, "DAY " + (i + 1) + ": " + r.Item1 + " " + r.Item2);
-            return Fill(card).gameObject;
+            Fill(card).imgCheck.gameObject.SetActive(false);     // a day not collected yet, until Init(true)
+            card.imgBlack.SetActive(false);
+            return card.gameObject;
         }).ToArray();
         Btn("btnGetReward", a.box);
         return a.gameObject;

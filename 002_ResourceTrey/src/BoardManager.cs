@@ -293,7 +293,7 @@ public class BoardManager : MonoBehaviour
                 break;
             default:
                 PlayManager.Instance.AddScore(Define.SCORE_PER_MATCH);
-                PlayManager.Instance.AddTimeBonus(Define.TIME_PER_BLOCK);
+                PlayManager.Instance.AddTimeBonus(PlayManager.Instance.is2XMode ? Define.TIME_PER_BLOCK * 2 : Define.TIME_PER_BLOCK);
                 break;
         }
         a.Remove();

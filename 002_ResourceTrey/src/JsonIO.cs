@@ -28,16 +28,13 @@ public class JsonIO
   }
 
 
-  /// <summary>
-  /// Writes property names inside an array, which LitJson's writer may reject as invalid JSON.
-  /// </summary>
   public static string MakeIntArrayToJson ( object[] keys, object[] values, string propertyName )
   {
     JsonWriter jsonWriter = new JsonWriter ();
     jsonWriter.PrettyPrint = true;
     jsonWriter.WriteObjectStart ();
     jsonWriter.WritePropertyName ( propertyName );
-    jsonWriter.WriteArrayStart ();
+    jsonWriter.WriteObjectStart ();
     
     for ( int i = 0; i < values.Length; i++ )
     {
@@ -45,7 +42,7 @@ public class JsonIO
       jsonWriter.Write ( ( int ) values[ i ] );
     }
 
-    jsonWriter.WriteArrayEnd ();
+    jsonWriter.WriteObjectEnd ();
     jsonWriter.WriteObjectEnd ();
 
     return jsonWriter.TextWriter.ToString ();

@@ -83,6 +83,8 @@ public class NoMoreMoves : MonoBehaviour {
         popup.SetAction(() => {
             // 종료 시 현재 연속 턴 초기화
             TotalManager.instance.userData.curStreak = 0;
+            TotalManager.instance.mission.MissionStreak(false);
+            TotalManager.instance.mission.Save();
             TotalManager.instance.userData.Save();
             PlayManager.Instance.GiveUpGame();
         }, true);

@@ -89,10 +89,11 @@ public class PanelDailyReward : MonoBehaviour
             rewardCards[i].GetComponent<Button>().interactable = false;
         }
         btnReward.SetActive(true);
-        btnRewardOneMore.SetActive(false);
+        btnRewardOneMore.SetActive(!isOneMore);
     }
     public void OnButtonGetReward() {
         bool isDailyBonus = false;
+        int dailyBonusPoints = 0;
         // Pays out every card picked, including one from an ad reshuffle.
         foreach (RewardTable reward in curRewards) {
             switch (reward.type) {
@@ -109,7 +110,7 @@ public class PanelDailyReward : MonoBehaviour
                     break;
                 case RewardCard.Reward.POINT:
                     isDailyBonus = true;
-                    PlayManager.Instance.DailyBonus(reward.value);
+                    dailyBonusPoints += reward.value;
                     break;
                 case RewardCard.Reward.SPECIAL:
                     TotalManager.instance.userData.items[0] += reward.value;
@@ -119,6 +120,9 @@ public class PanelDailyReward : MonoBehaviour
                 default:
                     break;
             }
+        }
+        if (isDailyBonus) {
+            PlayManager.Instance.DailyBonus(dailyBonusPoints);
         }
         TotalManager.instance.userData.Save();
         PlayManager.Instance.UpdateItem();

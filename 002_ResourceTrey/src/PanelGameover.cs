@@ -32,6 +32,8 @@ public class PanelGameover : MonoBehaviour
     public void Giveup()
     {
         TotalManager.instance.userData.curStreak = 0;
+        TotalManager.instance.mission.MissionStreak(false);
+        TotalManager.instance.mission.Save();
         TotalManager.instance.userData.Save();
 
         PlayManager.Instance.GiveUpGame();

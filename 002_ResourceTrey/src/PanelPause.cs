@@ -125,6 +125,8 @@ public class PanelPause : MonoBehaviour
         popup.SetAction(() =>
         {
             TotalManager.instance.userData.curStreak = 0;
+            TotalManager.instance.mission.MissionStreak(false);
+            TotalManager.instance.mission.Save();
             TotalManager.instance.userData.Save();
 
             TotalManager.instance.reserveRetry = true;
@@ -139,6 +141,8 @@ public class PanelPause : MonoBehaviour
         popup.SetAction(() =>
         {
             TotalManager.instance.userData.curStreak = 0;
+            TotalManager.instance.mission.MissionStreak(false);
+            TotalManager.instance.mission.Save();
             TotalManager.instance.userData.Save();
 
             PlayManager.Instance.GiveUpGame();

@@ -95,6 +95,7 @@ public class PlayManager : MonoBehaviour
     public Text[] textItemNum;
     [HideInInspector]
     public bool is2XMode;    
+    private STATE stateBeforeTimeBonus;
     public Button btnTimeBonusMode;
     public GameObject lb2XMode;
     public Button btnNoAds;
@@ -782,6 +783,8 @@ public class PlayManager : MonoBehaviour
 	IEnumerator _GameOver (){
 		yield return new WaitForSeconds (1f);
 		TotalManager.instance.userData.curStreak = 0;
+		TotalManager.instance.mission.MissionStreak (false);
+		TotalManager.instance.mission.Save ();
 		TotalManager.instance.userData.Save ();
 		PlayManager.Instance.GiveUpGame ();
 	}
@@ -805,8 +808,10 @@ public class PlayManager : MonoBehaviour
         yield return new WaitForSeconds(1f);
         int _seasonIndex = (int)_season;        
 		StartCoroutine(_FillBlocksInBoard(_seasonIndex));
-		if (TotalManager.instance.settingData.isBGFX && curSeasonFX != null) {
-			Destroy (curSeasonFX);
+		if (TotalManager.instance.settingData.isBGFX) {
+			if (curSeasonFX != null)
+				Destroy (curSeasonFX);
+			curSeasonFX = Instantiate (ptcSeasonFX [_seasonIndex]);
         }
         imgInGameBG.sprite = sprInGameBG[(int)TotalManager.instance.userData.selectedAge];
         imgInGameBG.gameObject.SetActive(true);
@@ -1012,6 +1017,7 @@ public class PlayManager : MonoBehaviour
 		GameObject obj = Instantiate (prefPopupAddTimeMode, popupCanvas.transform);
 		CommonPopup popup = obj.GetComponent<CommonPopup> ();
 		popup.SetAction (delegate() {
+			stateBeforeTimeBonus = state;
 			SetState (STATE.WAIT);
 			StartWithTimeBonus ();
 		}, true);
@@ -1019,7 +1025,7 @@ public class PlayManager : MonoBehaviour
 
 	public void StartWithTimeBonus(){
 		if (!TotalManager.instance.isNetwork ()) {
-			SetState (STATE.PLAY);
+			SetState (stateBeforeTimeBonus);
 			Instance.ShowPopup (TextLocalization.GetLocalText ("CHECK_NETWORK"));
 			return;
 		}
@@ -1031,17 +1037,17 @@ public class PlayManager : MonoBehaviour
 			AdsManager.onRewardAds += (bool _result) => {
 				if(_result){
 					// A watched ad ends this game and reloads into a retried 2X game; a cancelled
-					// ad resumes play.
+					// ad returns to the state the button was pressed in.
 					TotalManager.instance.reserve2XMode = true;
 					TotalManager.instance.reserveRetry = true;
 					GiveUpGame();
 				}else{
-					SetState (STATE.PLAY);
+					SetState (stateBeforeTimeBonus);
 				}
 			};
 			AdsManager.instance.ShowRewardedAd ("ADJUST_EVENT_TOKEN_TIME_BONUS");
 		}else{
-			SetState (STATE.PLAY);
+			SetState (stateBeforeTimeBonus);
 			instance.ShowPopup (TextLocalization.GetLocalText ("NO_ADS"));
 		}
 	}

@@ -25,23 +25,14 @@ public sealed class PaymentServer : IDisposable
 
     private readonly HttpListener listener = new HttpListener();
     private readonly HashSet<string> orders = new HashSet<string>();
-    private readonly string appId;
-    private readonly string appKey;
-    private readonly string appIV;
-
-    private PaymentServer(string appId, string appKey)
-    {
-        this.appId = appId;
-        this.appKey = appKey;
-        appIV = Encryptor.GetMD5HashString(appId).Substring(0, 16);
-    }
+    private readonly string appIV = Encryptor.GetMD5HashString(DefaultAppId).Substring(0, 16);
 
     /// <summary>
     /// Listens on url (e.g. http://127.0.0.1:5180/) and answers url + "Protocol.aspx". Dispose stops it.
     /// </summary>
-    public static PaymentServer Start(string url, string appId = DefaultAppId, string appKey = DefaultAppKey)
+    public static PaymentServer Start(string url)
     {
-        PaymentServer server = new PaymentServer(appId, appKey);
+        PaymentServer server = new PaymentServer();
         server.listener.Prefixes.Add(url.EndsWith("/") ? url : url + "/");
         server.listener.Start();
         Task.Run(server.Run);
@@ -116,12 +107,12 @@ public sealed class PaymentServer : IDisposable
     // Form fields app_id, session_id, seed, command, data (see ApiMessageHandler.GetRequestData).
     private string Handle(NameValueCollection form)
     {
-        if (form["app_id"] != appId)
+        if (form["app_id"] != DefaultAppId)
             return Answer(new ApiResult(ErrorUnknownApp, "unknown app id"), null);
 
         try
         {
-            string json = Encryptor.AesDecryptBase64(form["data"], appKey, appIV);
+            string json = Encryptor.AesDecryptBase64(form["data"], DefaultAppKey, appIV);
 
             switch (form["command"])
             {
@@ -136,6 +127,8 @@ public sealed class PaymentServer : IDisposable
                 case "PayCancel":
                 {
                     ApiPayCancelRequest request = JsonUtility.FromJson<ApiPayCancelRequest>(json);
+                    if (request.order_id == null || !orders.Remove(request.order_id))
+                        return Answer(new ApiResult(ErrorUnknownOrder, "unknown order id"), null);
                     return Answer(new ApiResult(ErrorType.NoError, null), new ApiPayCancelNotify());
                 }
                 case "PayComplete":
@@ -159,7 +152,7 @@ public sealed class PaymentServer : IDisposable
     private string Answer(ApiResult result, BaseNotify notify)
     {
         if (notify != null)
-            result.data = Encryptor.AesEncryptBase64(JsonUtility.ToJson(notify), appKey, appIV);
+            result.data = Encryptor.AesEncryptBase64(JsonUtility.ToJson(notify), DefaultAppKey, appIV);
 
         byte[] json = Encoding.UTF8.GetBytes(JsonUtility.ToJson(result));
         return Convert.ToBase64String(Compressor.DeflateCompress(Encryptor.AesEncryptDefault(json)));

@@ -1,5 +1,5 @@
 // Stand-in for the game's payment server: command line wrapper around PaymentServer.Start.
-// Usage: PaymentServer <url> [app_id] [app_key]   e.g. dotnet run --project stubs/PaymentServer -- http://127.0.0.1:5180/
+// Usage: PaymentServer <url>   e.g. dotnet run --project stubs/PaymentServer -- http://127.0.0.1:5180/
 using System;
 using System.Threading;
 
@@ -9,14 +9,12 @@ internal static class Program
     {
         if (args.Length < 1)
         {
-            Console.Error.WriteLine("usage: PaymentServer <url> [app_id] [app_key]");
+            Console.Error.WriteLine("usage: PaymentServer <url>");
             return 1;
         }
 
         string url = args[0].EndsWith("/") ? args[0] : args[0] + "/";
-        PaymentServer.Start(url
-            , args.Length > 1 ? args[1] : PaymentServer.DefaultAppId
-            , args.Length > 2 ? args[2] : PaymentServer.DefaultAppKey);
+        PaymentServer.Start(url);
 
         Console.WriteLine("PaymentServer listening on " + url + "Protocol.aspx");
         Thread.Sleep(Timeout.Infinite);

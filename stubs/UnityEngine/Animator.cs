@@ -37,14 +37,13 @@ namespace UnityEngine
         public void AddTriggerEvent(string trigger, string method, float delay)
             => events.Add(new AnimationEvent { trigger = trigger, method = method, delay = delay });
 
-        /// <summary>A trigger that no event consumes stays set (GetBool reads it) until ResetTrigger.</summary>
+        /// <summary>A trigger that no event consumes stays set (GetBool reads it).</summary>
         public void SetTrigger(string name)
         {
             if (!live) return;
             if (!Schedule(name)) triggers.Add(name);
         }
 
-        public void ResetTrigger(string name) => triggers.Remove(name);
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => triggers.Contains(name) || (bools.TryGetValue(name, out var b) && b);
 

@@ -57,7 +57,6 @@ namespace UnityEngine
         public static void RegisterScene(string name, Action build) => scenes[name] = build;
 
         public static int ErrorCount => errors;
-        public static TaskScheduler Scheduler => loop;
         public static IEnumerable<GameObject> Roots => objects.Where(o => !o.destroyed && o.transform.parent == null).ToArray();
 
         /// <summary>Input.GetKeyDown(key) is true during the next frame only.</summary>

@@ -158,8 +158,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => live;
-
         internal override void OnActivate()
         {
             AwakeOnce();

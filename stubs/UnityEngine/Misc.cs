@@ -16,9 +16,7 @@ namespace UnityEngine
         public static float time => (float)now;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime => (float)unscaledNow;
-        public static float realtimeSinceStartup => (float)unscaledNow;
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
         public static float timeScale
         {
             get => scale;
@@ -164,12 +162,10 @@ namespace UnityEngine
 
     public class TextAsset : Object
     {
-        byte[] data;
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => data ?? Encoding.UTF8.GetBytes(text);
 
-        internal static TextAsset FromFile(string file) => new TextAsset(File.ReadAllText(file)) { data = File.ReadAllBytes(file) };
+        internal static TextAsset FromFile(string file) => new TextAsset(File.ReadAllText(file));
     }
 
     public static class Resources

@@ -37,7 +37,6 @@ namespace UnityEngine.Networking
     public class UnityWebRequest
     {
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
-        readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
@@ -50,7 +49,6 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         /// <summary>True when the connection failed or timed out (responseCode is then 0).</summary>
         public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
         public long responseCode { get; private set; }
         public string error { get; private set; }
 
@@ -58,8 +56,6 @@ namespace UnityEngine.Networking
 
         public static UnityWebRequest Put(string uri, byte[] bodyData)
             => new UnityWebRequest(uri, "PUT") { uploadHandler = new UploadHandlerRaw(bodyData), downloadHandler = new DownloadHandlerBuffer() };
-
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
 
         public UnityWebRequestAsyncOperation Send() => SendWebRequest();
 
@@ -74,12 +70,6 @@ namespace UnityEngine.Networking
                 message.Content = new ByteArrayContent(uploadHandler.data);
                 message.Content.Headers.TryAddWithoutValidation("Content-Type", uploadHandler.contentType ?? "application/octet-stream");
             }
-            foreach (var h in headers)
-                if (!message.Headers.TryAddWithoutValidation(h.Key, h.Value) && message.Content != null)
-                {
-                    message.Content.Headers.Remove(h.Key);
-                    message.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                }
             int seconds = timeout;
             Task.Run(async () =>
             {

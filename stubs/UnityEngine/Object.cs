@@ -117,8 +117,6 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type))
                 return v != null && map.TryGetValue(v, out var m) ? m : v;
             if (type.IsPrimitive || type.IsEnum || type == typeof(string)) return v;
-            if (typeof(Events.UnityEventBase).IsAssignableFrom(type))
-                return v == null ? null : ((Events.UnityEventBase)v).CopyFor(map);
             bool list = type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>);
             if ((type.IsArray && type.GetArrayRank() == 1) || list)
             {

@@ -1,8 +1,6 @@
 // Stand-in for Unity's engine: assets, renderers, camera, colliders and particles as plain state (headless, nothing drawn).
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 
 namespace UnityEngine
@@ -24,36 +22,6 @@ namespace UnityEngine
         /// <summary>Nothing is rendered, so the pixels read stay black.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
-
-        /// <summary>A PNG of the texture's size (black pixels).</summary>
-        public byte[] EncodeToPNG()
-        {
-            var png = new MemoryStream();
-            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-            Chunk(png, "IHDR", BigEndian(width).Concat(BigEndian(height)).Concat(new byte[] { 8, 2, 0, 0, 0 }).ToArray());
-            var raw = new MemoryStream();
-            using (var z = new ZLibStream(raw, CompressionLevel.Optimal, true))
-                z.Write(new byte[(1 + width * 3) * height]);
-            Chunk(png, "IDAT", raw.ToArray());
-            Chunk(png, "IEND", new byte[0]);
-            return png.ToArray();
-        }
-
-        static byte[] BigEndian(int v) => new[] { (byte)(v >> 24), (byte)(v >> 16), (byte)(v >> 8), (byte)v };
-
-        static void Chunk(Stream s, string type, byte[] data)
-        {
-            var body = type.Select(c => (byte)c).Concat(data).ToArray();
-            uint crc = 0xFFFFFFFF;
-            foreach (var b in body)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-            }
-            s.Write(BigEndian(data.Length));
-            s.Write(body);
-            s.Write(BigEndian((int)~crc));
-        }
     }
 
     public sealed class Sprite : Object
@@ -78,12 +46,10 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         Material() { }
-        public Material(Shader shader) { this.shader = shader; name = shader?.name; }
-        public Shader shader { get; set; }
-        public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
+        public Material(Shader shader) { name = shader?.name; }
+        /// <summary>Nothing is drawn, so the color goes nowhere.</summary>
+        public void SetColor(string name, Color value) { }
     }
 
     public class Renderer : Component
@@ -110,7 +76,7 @@ namespace UnityEngine
         public Vector2 size { get; set; } = Vector2.one;
     }
 
-    /// <summary>Plays for main.duration seconds of game time from Play (or from becoming active); no particles.</summary>
+    /// <summary>Plays for duration seconds of game time from Play (or from becoming active); no particles.</summary>
     public sealed class ParticleSystem : Component
     {
         float duration = 5f;
@@ -118,7 +84,6 @@ namespace UnityEngine
         [NonSerialized] bool playing;
         [NonSerialized] double startTime;
 
-        public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
 
         IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
@@ -139,13 +104,6 @@ namespace UnityEngine
 
         internal override void OnActivate() => Play(false);
         internal override void OnDeactivate() => playing = false;
-
-        public struct MainModule
-        {
-            readonly ParticleSystem system;
-            internal MainModule(ParticleSystem system) { this.system = system; }
-            public float duration { get => system.duration; set => system.duration = value; }
-        }
 
         public struct EmissionModule
         {

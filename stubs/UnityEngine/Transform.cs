@@ -21,7 +21,6 @@ namespace UnityEngine
         public Transform parent { get => parentField; set => SetParent(value); }
         public Transform root => parentField == null ? this : parentField.root;
         public int childCount => childList.Count;
-        public Transform GetChild(int index) => childList[index];
         public IEnumerator GetEnumerator() => childList.ToArray().GetEnumerator();
 
         // World = parent's world transform applied to the local one.

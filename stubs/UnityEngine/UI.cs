@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -60,11 +59,7 @@ namespace UnityEngine.UI
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
     }
 
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-    }
+    public class Button : Selectable { }
 
     public class ScrollRect : UIBehaviour
     {
@@ -79,31 +74,6 @@ namespace UnityEngine.UI
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-
-    public abstract class UnityEventBase
-    {
-        internal abstract UnityEventBase CopyFor(IDictionary<object, object> map);
-    }
-
-    public class UnityEvent : UnityEventBase
-    {
-        readonly List<UnityAction> calls = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveAllListeners() => calls.Clear();
-        public void Invoke() { foreach (var call in calls.ToArray()) call(); }
-
-        // Listeners bound to an object stand for the editor's persistent ones: a copy made by
-        // Instantiate keeps them, pointed at the copied object when it is inside the copied tree.
-        internal override UnityEventBase CopyFor(IDictionary<object, object> map)
-        {
-            var copy = (UnityEvent)Activator.CreateInstance(GetType(), true);
-            foreach (var call in calls)
-                if (call.Target is Object target)
-                    copy.calls.Add(map.TryGetValue(target, out var m) ? (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), m, call.Method) : call);
-            return copy;
-        }
-    }
 }
 
 namespace UnityEngine.EventSystems

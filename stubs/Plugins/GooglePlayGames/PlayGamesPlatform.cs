@@ -70,8 +70,6 @@ namespace GooglePlayGames
     class PlayGamesLocalUser : ILocalUser
     {
         public bool authenticated { get; private set; }
-        public string userName { get { return authenticated ? "Player" : ""; } }
-        public string id { get { return authenticated ? "g00000000000000000001" : "0"; } }
 
         public void Authenticate(Action<bool> callback)
         {
