@@ -76,10 +76,10 @@ namespace UnityEngine
         public Vector2 size { get; set; } = Vector2.one;
     }
 
-    /// <summary>Plays for duration seconds of game time from Play (or from becoming active); no particles.</summary>
+    /// <summary>Plays for Duration seconds of game time from Play (or from becoming active); no particles.</summary>
     public sealed class ParticleSystem : Component
     {
-        float duration = 5f;
+        const float Duration = 5f;
         bool emissionEnabled = true;
         [NonSerialized] bool playing;
         [NonSerialized] double startTime;
@@ -100,7 +100,7 @@ namespace UnityEngine
 
         public void Clear(bool withChildren = true) { }
 
-        public bool IsAlive(bool withChildren = true) => Systems(withChildren).Any(ps => ps.playing && Time.now - ps.startTime < ps.duration);
+        public bool IsAlive(bool withChildren = true) => Systems(withChildren).Any(ps => ps.playing && Time.now - ps.startTime < Duration);
 
         internal override void OnActivate() => Play(false);
         internal override void OnDeactivate() => playing = false;
