@@ -27,6 +27,8 @@ public class JobTests : GameWorld
     [Fact]
     public void J01_StartLogoTitleConsentMenu() => InCountry("de-DE", () =>
     {
+        bool? facebookLogin = null;
+        FaceBookManager.ActionFacebookLogin += isLogin => facebookLogin = isLogin;
         Scenes.Start();
         var logo = Find<LogoSceneManager>().imgLogo;
         Wait(1);
@@ -40,6 +42,7 @@ public class JobTests : GameWorld
         Assert.EndsWith("Ver 1.0.0", Find<TitleSceneManager>().textCopyright.text);
         Assert.True(Social.localUser.authenticated);
         Assert.True(Facebook.Unity.FB.IsInitialized);
+        Assert.False(facebookLogin); // told: not logged in
         Assert.True(IronSource.BannerVisible);
         var policy = Find<Policy>();
         Assert.False(policy.btnConfirm.interactable);
@@ -297,6 +300,7 @@ public class JobTests : GameWorld
         int ads = IronSource.InterstitialsShown;
         Run("press PanelMission.OnGetReward");
         Wait(1);
+        Assert.True(EventManager.instance.isLockBackKey); // the reward panel keeps events locked
         Assert.Equal(new[] { items[0] + 3, items[1] + 3, items[2] + 1 }, User.items);
         Assert.True(m.alreadyGet);
         Run("press PanelMissionReward.OnCloseAction");
@@ -480,7 +484,9 @@ public class JobTests : GameWorld
         Run("press PanelCloudSave.OnButtonUpload", "press CommonPopup.OnButtonOK");
         WaitFor(() => PopupText == Local("SUCC_SAVE_UPLOAD"), 5);
         Assert.Contains(Facebook.Unity.FB.PlayerId, File.ReadAllText(Path.Combine(dataPath, "firebase-database.json")));
-        Run("press CommonPopup.OnButtonOK", "press PanelCloudSave.OnCloseAction", "press PanelSetting.OnCloseAction");
+        Run("press CommonPopup.OnButtonOK", "key escape");
+        Assert.Null(Find<PanelCloudSave>());
+        Run("press PanelSetting.OnCloseAction");
         Wait(1);
         Cheat("SkipLandMark");
         Assert.Equal(1, User.curLandmark);
@@ -604,6 +610,9 @@ public class JobTests : GameWorld
         Assert.Equal("= True\n", Run("press FileIO.SaveTextFile . notes hello .txt"));
         Assert.True(File.Exists(Path.Combine(dataPath, "notes.txt")));
         Assert.StartsWith("= hello", Run("press FileIO.LoadTextFile . notes .txt"));
+        Directory.CreateDirectory(Path.Combine(dataPath, "saves"));
+        Run("press FileIO.SaveTextFile saves notes bye .txt");
+        Assert.StartsWith("= bye", Run("press FileIO.LoadTextFile saves notes .txt"));
         Run("press XMLIO.saveXML hello System.String notes.xml");
         Assert.Contains("<string>hello</string>", File.ReadAllText(Path.Combine(dataPath, "notes.xml")));
         Assert.Equal("= hello\n", Run("press XMLIO.loadXML notes.xml System.String"));

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -188,6 +189,13 @@ public class RulesDataTests : World
         old.Load();
         Assert.Equal((Age.TYPE.INDUSTRIAL_AGE, 8, Day2), (old.curAge, old.items[(int)UserData.ITEM.MAGIC], old.lastAttendanceTime));
         Assert.Equal((new DateTime(), 0, 0), (old.lastAttendanceTime2, old.checkAttend, old.cntDoublePoint));
+
+        // A save from before the version tag: read as version 1.
+        File.Delete(Path.Combine(dataPath, "save.dat"));
+        ES2.Save(Day2.ToString(), Save + "lastAttendanceTime");
+        var older = Filled();
+        older.Load();
+        Assert.Equal((Day2, new DateTime(), 0, 0), (older.lastAttendanceTime, older.lastAttendanceTime2, older.checkAttend, older.cntDoublePoint));
     }
 
     [Fact]

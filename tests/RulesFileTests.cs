@@ -34,11 +34,10 @@ public class RulesFileTests : World
         Assert.Null(FileIO.loadFileStream(Path.Combine(dataPath, "nothing.txt")));
         Assert.False(FileIO.SaveFileStream("x", Path.Combine(dataPath, "no-folder", "x.txt")));
 
-        // The save path is ignored: the file goes straight into persistentDataPath.
-        Assert.True(JsonIO.SaveJsonString("ignored/folder", "note", "[1]"));
+        Assert.True(JsonIO.SaveJsonString("", "note", "[1]"));
         Assert.Equal("[1]" + nl, File.ReadAllText(Path.Combine(dataPath, "note.json")));
         Assert.Equal("[1]" + nl, FileIO.LoadTextFile(null, "note"));
-        FileIO.SaveTextFile("x", "memo.txt", "m", ".txt");
+        FileIO.SaveTextFile("", "memo.txt", "m", ".txt");
         Assert.Equal("m" + nl, FileIO.LoadTextFile("", "memo", ".txt"));
     }
 

@@ -50,11 +50,11 @@ public class RulesProtocolTests : World
             Assert.Equal(PaymentServer.ErrorUnknownOrder, unknown.result.code);
             Assert.Null(unknown.notify);
 
-            // An answer that does not decode (no protocol page there) is a data error, not a success.
+            // An HTTP error (no protocol page there) comes through with its status.
             var garbled = Run<ApiPayOrderNotify>(cb => Client(page: "Other.aspx").ApiPayOrder(
                 new ApiPayOrderRequest { product_id = "coin_pack" }, cb));
             Assert.False(garbled.result.success);
-            Assert.Equal((int)ErrorType.DataBase_Error, garbled.result.code);
+            Assert.Equal(404, garbled.result.code);
             Assert.Null(garbled.notify);
         }
     }

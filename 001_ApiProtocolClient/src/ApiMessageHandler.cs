@@ -159,7 +159,7 @@ namespace ApiProtocol.Client
             //타임아웃 지원은 Unity 2017.3~ 이다.
             yield return request.Send();
 
-            if(request.isNetworkError == true)
+            if(request.isNetworkError == true || request.isHttpError == true)
             {
                 int code = (int)request.responseCode;
                 if(code == 0)

@@ -106,8 +106,8 @@ public class CommonPopup : MonoBehaviour
 
     void Update()
     {
-        // Back works only while the cancel button is visible.
-        if ( Input.GetKeyDown( KeyCode.Escape ) && buttonCancel.activeSelf )
+        // Back presses the default button: OK, or Cancel while it is shown.
+        if ( Input.GetKeyDown( KeyCode.Escape ) )
         {
             if ( backIsOK )
                 OnButtonOK();

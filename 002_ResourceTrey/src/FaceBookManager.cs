@@ -85,6 +85,12 @@ public class FaceBookManager : MonoBehaviour
         else
         {
             EFDebug.Log("SetInit : FB is not logged in");
+
+            if (ActionFacebookLogin != null)
+            {
+                ActionFacebookLogin(false);
+                ActionFacebookLogin = null;
+            }
         }
 
         IsLoggedIn = FB.IsLoggedIn;

@@ -65,7 +65,7 @@ public class FileIO
     
     BinaryFormatter bformatter = new BinaryFormatter();
     
-    FileStream fileStrem = File.Create(fullpath);
+    using FileStream fileStrem = File.Create(fullpath);
     
     bformatter.Serialize(fileStrem,objData);
     fileStrem.Close();      
@@ -79,7 +79,7 @@ public class FileIO
     BinaryFormatter bformatter = new BinaryFormatter();
     
     // Save file
-    FileStream fileStrem = File.Create(PathCombine(path,filename));
+    using FileStream fileStrem = File.Create(PathCombine(path,filename));
     
     bformatter.Serialize(fileStrem,objData);
     fileStrem.Close();      
@@ -92,7 +92,7 @@ public class FileIO
     if( File.Exists(path) )
     {
       BinaryFormatter bformatter = new BinaryFormatter();
-      FileStream fileStrem = File.Open(path, FileMode.Open);
+      using FileStream fileStrem = File.Open(path, FileMode.Open);
 
       T objData = (T)bformatter.Deserialize(fileStrem);
 
@@ -110,7 +110,7 @@ public class FileIO
     if( File.Exists(fullpath) )
     {
       BinaryFormatter bformatter = new BinaryFormatter();
-      FileStream fileStrem = File.Open(fullpath, FileMode.Open);
+      using FileStream fileStrem = File.Open(fullpath, FileMode.Open);
       
       T objData = (T)bformatter.Deserialize(fileStrem);
       
@@ -130,7 +130,7 @@ public class FileIO
 
     BinaryFormatter bformatter = new BinaryFormatter();
 
-    FileStream fileStrem = new FileStream(path +"/" + fileName, FileMode.Create);
+    using FileStream fileStrem = new FileStream(path +"/" + fileName, FileMode.Create);
 
     bformatter.Serialize(fileStrem,objData);
     fileStrem.Close();    
@@ -154,10 +154,13 @@ public class FileIO
       return default(T);
     }
 
-    T objData = (T)bformatter.Deserialize(fileStrem);
-    fileStrem.Close();         
-    
-    return objData;
+    using ( fileStrem )
+    {
+      T objData = (T)bformatter.Deserialize(fileStrem);
+      fileStrem.Close();         
+
+      return objData;
+    }
   }
 
   /// <summary>
@@ -176,7 +179,7 @@ public class FileIO
   {
     try
     {
-      FileStream fs = new FileStream( fullPath, FileMode.Create, FileAccess.ReadWrite );
+      using FileStream fs = new FileStream( fullPath, FileMode.Create, FileAccess.ReadWrite );
       if( fs != null )
       {
         StreamWriter sw = new StreamWriter( fs, Encoding.UTF8 );
@@ -204,7 +207,7 @@ public class FileIO
   {
     try
     {
-      FileStream fs = new FileStream( fullPath, FileMode.Open, FileAccess.Read );
+      using FileStream fs = new FileStream( fullPath, FileMode.Open, FileAccess.Read );
       if( fs != null )
       {
         StreamReader sr = new StreamReader( fs, Encoding.UTF8 );
@@ -255,8 +258,8 @@ public class FileIO
       _filename += _format;
     }
 
-    // The path argument is overwritten, so files always go directly in persistentDataPath.
-    _path = Application.persistentDataPath;
+    // Files go under persistentDataPath, in the given folder as LoadTextFile reads them.
+    _path = ( _path != null && _path.Length > 0 ) ? Application.persistentDataPath + "/" + _path : Application.persistentDataPath;
 
 
     string fullPath = null;
@@ -269,9 +272,6 @@ public class FileIO
       fullPath = _filename;
     }
 
-    // Returns true even when the write failed.
-    SaveFileStream ( _text, fullPath );
-
-    return true;
+    return SaveFileStream ( _text, fullPath );
   }
 }

@@ -97,7 +97,7 @@ public class FirebaseManager : MonoBehaviour
                     ActionFirebaseGetData = null;
                 }
             }
-            else if (task.IsCompleted)
+            else if (task.IsCompleted && !task.IsCanceled)
             {
                 DataSnapshot snapshot = task.Result;
 
@@ -117,7 +117,7 @@ public class FirebaseManager : MonoBehaviour
 
                 if (ActionFirebaseGetData != null)
                 {
-                    ActionFirebaseGetData(true);
+                    ActionFirebaseGetData(false);
                     ActionFirebaseGetData = null;
                 }
             }
@@ -132,7 +132,7 @@ public class FirebaseManager : MonoBehaviour
 
         reference.Child("users").Child(FaceBookManager.instance.profileID).SetRawJsonValueAsync(strJson).ContinueWith(tasks =>
         {
-            if(tasks.IsFaulted)
+            if(tasks.IsFaulted || tasks.IsCanceled)
             {
                 if (ActionFirebaseSetData != null)
                 {

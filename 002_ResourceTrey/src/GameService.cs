@@ -97,6 +97,8 @@ public class GameService : MonoBehaviour
             batch = 1;
 
             Connect();
+            // The connect callback shows it once signed in.
+            return;
         }
         
         Social.ShowAchievementsUI();
@@ -120,6 +122,7 @@ public class GameService : MonoBehaviour
             EFDebug.Log("Player is not logged in");
 
             Connect();
+            return;
         }
 
         Social.ShowLeaderboardUI();

@@ -22,9 +22,7 @@ public class JsonIO
 
   static public bool SaveJsonString( string _path, string _filename, string _jsonString )
   {
-    FileIO.SaveTextFile ( _path, _filename, _jsonString, ".json" );
-
-    return true;
+    return FileIO.SaveTextFile ( _path, _filename, _jsonString, ".json" );
   }
 
 

@@ -98,14 +98,14 @@ public class Mission {
         {
             bool succ = true;
             int cntForBtnText = 0;
+            PlayManager.Instance.lbMissionBtn.text = cntForBtnText + " / 3";
             for(int i=0; i<Define.LEN_MISSION; i++)
             {
-                // Counts only completed missions in order up to the first unfinished one; the
-                // label is not reset when the first one fails.
+                // Counts every completed mission, in any order.
                 if(curCount[i] < maxCount[i])
                 {
                     succ = false;
-                    break;
+                    continue;
                 }
 
                 // 성공한 미션의 수
@@ -140,8 +140,8 @@ public class Mission {
             ES2Save<int>("maxCount_" + i, maxCount[i]);
         }
         ES2Save<int>("minTimeAttack", minTimeAttack);
-        ES2Save<string>("lastAttendanceTime", lastAttendanceTime.ToString());
-        ES2Save<string>("timeAttackEnd", timeAttackEnd.ToString());
+        ES2Save<string>("lastAttendanceTime", lastAttendanceTime.ToString("s"));
+        ES2Save<string>("timeAttackEnd", timeAttackEnd.ToString("s"));
     }
 
     public void Load()
@@ -157,8 +157,7 @@ public class Mission {
             }
             minTimeAttack = ES2Load<int>("minTimeAttack");
             string tmpTime = ES2Load<string>("lastAttendanceTime");
-            // Times are saved with ToString and read with DateTime.Parse, so both must use the
-            // same culture format.
+            // Times are saved sortable ("s"), which DateTime.Parse reads in any culture.
             lastAttendanceTime = DateTime.Parse(tmpTime);
             tmpTime = ES2Load<string>("timeAttackEnd");
             timeAttackEnd = DateTime.Parse(tmpTime);

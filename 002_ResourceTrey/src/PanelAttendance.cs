@@ -6,6 +6,7 @@ public class PanelAttendance : MonoBehaviour
     public GameObject box;
 
     int curCheck;
+    bool isGet;
     // Use this for initialization
     void Start()
     {
@@ -35,6 +36,11 @@ public class PanelAttendance : MonoBehaviour
 
     public void OnButtonGetReward()
     {
+        // The card pays once, though the panel stays 0.2 s while it closes.
+        if (isGet)
+            return;
+        isGet = true;
+
         // 포인트 예외처리 위한 부분
         bool isPoint = false;
 

@@ -172,7 +172,14 @@ public class PanelClear : MonoBehaviour {
         case STEP.GAME_SCORE:
             if (score[(int)STEP.TIME_BONUS] > 0)
                 anim.SetTrigger("timeBonus");
-            else {
+            else if (score[(int)STEP.SEC_BONUS] > 0)
+                anim.SetTrigger("secBonus");
+            else if (score[(int)STEP.STREAK_BONUS] > 0)
+                anim.SetTrigger("streakBonus");
+            else if (score[(int)STEP.DOUBLE_POINT] > 0) {
+                panelDoublePoint.SetActive(true);
+                OnReadyDoublePointPanel();
+            } else {
                 // In the bonus-score replay OnCompleteScore is called by _ShowBonusScore after its
                 // wait, so it is not called here.
                 if (isTwiceBonus == false)

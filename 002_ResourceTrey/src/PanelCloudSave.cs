@@ -65,14 +65,20 @@ public class PanelCloudSave : MonoBehaviour
         PlayManager.Instance.isSettingOnPopup = false;
     }
 
+    // The static event outlives this panel, so its handler goes with it.
+    void OnDestroy() {
+        FirebaseManager.ActionFirebaseSetData -= CB_FairebaseSetData;
+    }
+
     public void OnButtonUpload() {
         isBackKeyLock = true;
         CommonPopup tPopup = PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("WARNING_SAVE_UPLOAD"));
         tPopup.SetAction(
         () => {
-            ShowLoading();
+            StartCoroutine(ShowLoading());
             var tData = TotalManager.instance.userData.GetCloudSaveData();
-            // Adds a handler on every upload, so repeated uploads stack callbacks.
+            // Removing first keeps one handler however many uploads are asked for.
+            FirebaseManager.ActionFirebaseSetData -= CB_FairebaseSetData;
             FirebaseManager.ActionFirebaseSetData += CB_FairebaseSetData;
             FirebaseManager.instance.SetServerData(tData);
         }, () => {
@@ -81,6 +87,8 @@ public class PanelCloudSave : MonoBehaviour
     }
 
     public void CB_FairebaseSetData(bool result) {
+        // An answer that comes before the loading shows stops it from showing afterwards.
+        StopAllCoroutines();
         Destroy(loading);
         loading = null;
         PlayManager.Instance.isLoading = false;
@@ -96,12 +104,17 @@ public class PanelCloudSave : MonoBehaviour
             textServerData.text = TextLocalization.GetLocalText("AGE_" + tAge) + " " + tLand + " / 9"
                               + "\nPoint : " + TotalManager.instance.userData.totalScore
                               + "\nDate : " + DateTime.Now.ToString("MM/dd/yyyy HH:mm");
-            PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("SUCC_SAVE_UPLOAD"));
+            // The back key stays locked until the result popup closes.
+            PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("SUCC_SAVE_UPLOAD")).SetAction(() => {
+                isBackKeyLock = false;
+            }, false);
             // Caches the uploaded data so a later download restores this state without a fetch.
             TotalManager.instance.firebaseJson = TotalManager.instance.userData.GetCloudSaveData();
         }
         else {
-            PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("FIREBASE_ERROR"));
+            PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("FIREBASE_ERROR")).SetAction(() => {
+                isBackKeyLock = false;
+            }, false);
         }
     }
 
@@ -141,7 +154,7 @@ public class PanelCloudSave : MonoBehaviour
                 TotalManager.instance.userData.SetCloudSaveData(TotalManager.instance.firebaseJson);
                 CommonPopup tPopup1 = PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("SUCC_SAVE_DOWNLOAD") + "\n" + TextLocalization.GetLocalText("RESTART_APP"));
                 tPopup1.SetAction(() => {
-                    ShowLoading();
+                    StartCoroutine(ShowLoading());
                     StartCoroutine(ResetGame());
                 }, false);
             }, () => {

@@ -18,6 +18,7 @@ public class PanelMission : MonoBehaviour
     public GameObject btnClose;
 
     bool readyGift;
+    bool isRewardOpen;
 
     /// <summary>
     /// Opening pauses the game and locks events; every close path must undo both.
@@ -90,13 +91,12 @@ public class PanelMission : MonoBehaviour
 
     public void OnCloseAction()
     {
-        // The popup flag is cleared before the pending-reward check, so a refused close still
-        // leaves it false.
-        PlayManager.Instance.isPopup = false;
+        // A refused close leaves the popup flag set.
         if(readyGift)
         {
             return;
         }
+        PlayManager.Instance.isPopup = false;
 
         Time.timeScale = 1f;
         iTween.ScaleTo(popupBox, iTween.Hash("scale", new Vector3(0f, 0f, 0f), "time", 0.2f, "ignoretimescale", true));
@@ -106,7 +106,9 @@ public class PanelMission : MonoBehaviour
     IEnumerator _LazyClose()
     {
         yield return new WaitForSecondsRealtime(0.2f);
-        EventManager.instance.LockEvent(false);
+        // The reward panel opened by OnGetReward holds the lock until it closes.
+        if (!isRewardOpen)
+            EventManager.instance.LockEvent(false);
         Destroy(gameObject);
     }
 
@@ -116,6 +118,7 @@ public class PanelMission : MonoBehaviour
     public void OnGetReward()
     {
         readyGift = false;
+        isRewardOpen = true;
         OnCloseAction();
         // The reward panel pauses the game and locks events again in its own Start.
         Instantiate(panelReward, PlayManager.Instance.popupCanvas.transform);

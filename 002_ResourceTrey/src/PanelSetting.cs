@@ -34,6 +34,8 @@ public class PanelSetting : MonoBehaviour
 
     private static Dictionary<string, int> ri;
 
+    System.Action<bool> facebookLoginHandler;
+
     /// <summary>
     /// These flags must match OnCloseAction, which clears all three, or the game stays blocked
     /// behind a closed panel.
@@ -184,6 +186,14 @@ public class PanelSetting : MonoBehaviour
         }
     }
 
+    // The static events outlive this panel, so its handlers go with it.
+    void OnDestroy()
+    {
+        FaceBookManager.ActionFacebookLogin -= facebookLoginHandler;
+        FirebaseManager.ActionFirebaseLogin -= CB_FairebaseLogin;
+        FirebaseManager.ActionFirebaseGetData -= CB_FairebaseGetData;
+    }
+
     void Update()
     {
         // Escape is ignored while loading or while a child panel opened from here is up.
@@ -293,9 +303,10 @@ public class PanelSetting : MonoBehaviour
         }
         StartCoroutine(ShowLoading());
 
-        // This handler is added on every press and never removed, so repeated presses run the
-        // callback several times.
-        FaceBookManager.ActionFacebookLogin += (isLogin) =>
+        // The handler of an earlier press is removed first, so one answer runs the callback once;
+        // OnDestroy removes it when the panel closes before the answer.
+        FaceBookManager.ActionFacebookLogin -= facebookLoginHandler;
+        FaceBookManager.ActionFacebookLogin += facebookLoginHandler = (isLogin) =>
         {
             if (isLogin)
             {
@@ -322,6 +333,7 @@ public class PanelSetting : MonoBehaviour
     public void OnButtonCloudSave()
     {
         StartCoroutine(ShowLoading());
+        FirebaseManager.ActionFirebaseLogin -= CB_FairebaseLogin;
         FirebaseManager.ActionFirebaseLogin += CB_FairebaseLogin;
         // This needs a Facebook token and is only reachable after a successful login.
         FirebaseManager.instance.Login(FaceBookManager.instance.accessToken.TokenString);
@@ -340,6 +352,7 @@ public class PanelSetting : MonoBehaviour
         EFDebug.Log("CB_FairebaseLogin : " + result);
         if (result)
         {
+            FirebaseManager.ActionFirebaseGetData -= CB_FairebaseGetData;
             FirebaseManager.ActionFirebaseGetData += CB_FairebaseGetData;
             FirebaseManager.instance.GetServerData();
         }

@@ -19,7 +19,7 @@ public class SettingData  {
         ES2Save<bool>("isBGM", isBGM);
         ES2Save<bool>("isSoundFX", isSoundFX);
         ES2Save<bool>("isBGFX", isBGFX);
-        ES2Save<string>("timeAdsOpen", timeAdsOpen.ToString());
+        ES2Save<string>("timeAdsOpen", timeAdsOpen.ToString("s"));
         ES2Save<bool>("isTuto", isTuto);
         ES2Save<string>("facebookID", facebookID);
         ES2Save<bool>("isPolicy", isPolicy);

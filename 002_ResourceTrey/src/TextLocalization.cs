@@ -230,9 +230,13 @@ public class TextLocalization : MonoBehaviour
         if (rWidth < width)
         {
             // Example: a rect 200 wide with text preferring 250 gives ratio 0.8, so X scale
-            // becomes initScaleX times 0.8. Text that fits leaves the scale unchanged.
+            // becomes initScaleX times 0.8. Text that fits gets initScaleX back.
             float ratio = (rWidth / width);
             rTrans.localScale = new Vector3(initScaleX * ratio, rTrans.localScale.y, rTrans.localScale.z);
+        }
+        else
+        {
+            rTrans.localScale = new Vector3(initScaleX, rTrans.localScale.y, rTrans.localScale.z);
         }
     }
 

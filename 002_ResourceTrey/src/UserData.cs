@@ -56,8 +56,8 @@ public class UserData
 		// Without the save file, all fields fall back to Init defaults.
 		if( ES2.Exists( "save.dat" ) )
 		{
-            // A missing tag reads as default(int), which is 0, not 1.
-            saveVer = ES2Load<int>("saveVer");
+            // A save from before the version tag is version 1.
+            saveVer = ES2Load<int>("saveVer", 1);
 
             curAge = ( Age.TYPE )ES2Load<int>("curAge");
 			selectedAge = (Age.TYPE)ES2Load<int>("selectedAge");
@@ -118,10 +118,9 @@ public class UserData
 		ES2Save<bool>( "noAds", noAds );
         ES2Save<bool>( "isTodayShare", isTodayShare );
 
-        // ToString uses the current culture, so Parse on a device with another culture may fail or
-        // misread.
-        ES2Save<string>( "lastAttendanceTime", lastAttendanceTime.ToString() );
-        ES2Save<string>( "lastAttendanceTime2", lastAttendanceTime2.ToString() );
+        // Sortable ("s") times read back in any culture.
+        ES2Save<string>( "lastAttendanceTime", lastAttendanceTime.ToString("s") );
+        ES2Save<string>( "lastAttendanceTime2", lastAttendanceTime2.ToString("s") );
 
         ES2Save<int> ( "checkAttend", checkAttend );
         ES2Save<int>( "cntDoublePoint", cntDoublePoint );
@@ -176,14 +175,14 @@ public class UserData
         writer.Write( isTodayShare );
 
         writer.WritePropertyName("lastAttendanceTime");
-        writer.Write(lastAttendanceTime.ToString());
+        writer.Write(lastAttendanceTime.ToString("s"));
 
         writer.WritePropertyName("lastAttendanceTime2");
-        writer.Write( lastAttendanceTime2.ToString() );
+        writer.Write( lastAttendanceTime2.ToString("s") );
 
 		// Records when the copy was made, in UTC; SetCloudSaveData does not read it back.
 		writer.WritePropertyName("date");
-		writer.Write( System.DateTime.UtcNow.ToString() );
+		writer.Write( System.DateTime.UtcNow.ToString("s") );
 
         writer.WritePropertyName("checkAttend");
         writer.Write( checkAttend );

@@ -49,6 +49,7 @@ namespace UnityEngine.Networking
         public bool isDone { get; private set; }
         /// <summary>True when the connection failed or timed out (responseCode is then 0).</summary>
         public bool isNetworkError { get; private set; }
+        public bool isHttpError => responseCode >= 400;
         public long responseCode { get; private set; }
         public string error { get; private set; }
 
