@@ -258,10 +258,6 @@ public class FileIO
       _filename += _format;
     }
 
-    // Files go under persistentDataPath, in the given folder as LoadTextFile reads them.
-    _path = ( _path != null && _path.Length > 0 ) ? Application.persistentDataPath + "/" + _path : Application.persistentDataPath;
-
-
     string fullPath = null;
     if ( _path != null && _path.Length > 0 )
     {
@@ -271,6 +267,9 @@ public class FileIO
     {
       fullPath = _filename;
     }
+
+    // Under persistentDataPath, in the given folder, as LoadTextFile reads it.
+    fullPath = Application.persistentDataPath + "/" + fullPath;
 
     return SaveFileStream ( _text, fullPath );
   }
