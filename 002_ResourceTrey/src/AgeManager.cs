@@ -55,9 +55,7 @@ public class AgeManager : MonoBehaviour {
 	/// the amount passed in.
 	/// </summary>
 	public int UpgradeAge(int exp){
-		int addExp = ages [ (int)TotalManager.instance.userData.curAge].UpgradeAge (exp);
-
-		return addExp;
+		return ages [ (int)TotalManager.instance.userData.curAge].UpgradeAge (exp);
 	}
 
 	public void BuildLandMark(){
@@ -108,20 +106,20 @@ public class AgeManager : MonoBehaviour {
 		return ages [(int)TotalManager.instance.userData.selectedAge].gameObject;
 	}
 
-	public void ReInfoAge(bool isPalySound = false)
+	public void ReInfoAge(bool isPlaySound = false)
 	{
 		Age.TYPE age = TotalManager.instance.userData.selectedAge;
-		Age.TYPE u_age = TotalManager.instance.userData.curAge;
+		Age.TYPE curAge = TotalManager.instance.userData.curAge;
 
 		// MAX is clamped to the last era so the sprite and colour arrays stay in range.
 		if (age >= Age.TYPE.MAX)
 			age = Age.TYPE.SPACE_AGE;
-		if (u_age >= Age.TYPE.MAX)
-			u_age = Age.TYPE.SPACE_AGE;
+		if (curAge >= Age.TYPE.MAX)
+			curAge = Age.TYPE.SPACE_AGE;
 
         // A selected era at or before the reached era shows its own look and topic. A later era,
         // or a selection of MAX, falls back to the reached era's look with an empty topic.
-        if (age <= u_age && TotalManager.instance.userData.selectedAge != Age.TYPE.MAX)
+        if (age <= curAge && TotalManager.instance.userData.selectedAge != Age.TYPE.MAX)
 		{
             ageBG.sprite = sprBG[(int)age];
             UpdateTopic();
@@ -131,7 +129,7 @@ public class AgeManager : MonoBehaviour {
             PlayManager.Instance.matBG.SetColor("_TopColor", PlayManager.Instance.ageBGColor[(int)age]);
             PlayManager.Instance.matBG.SetColor("_BottomColor", PlayManager.Instance.bottomBGColor[(int)age]);
             
-            if (isPalySound && age <= TotalManager.instance.userData.curAge)
+            if (isPlaySound && age <= TotalManager.instance.userData.curAge)
             {
 				// Integer Random.Range excludes the upper bound, so rnd is 1 or 2; era 3 plays
 				// "SOUND_BG_3_1" or "SOUND_BG_3_2".
@@ -141,12 +139,12 @@ public class AgeManager : MonoBehaviour {
         }
 		else
 		{
-            ageBG.sprite = sprBG[(int)u_age];
+            ageBG.sprite = sprBG[(int)curAge];
 
-            PlayManager.Instance.gameBG.color = PlayManager.Instance.bottomBGColor[(int)u_age];
+            PlayManager.Instance.gameBG.color = PlayManager.Instance.bottomBGColor[(int)curAge];
 
-            PlayManager.Instance.matBG.SetColor("_TopColor", PlayManager.Instance.ageBGColor[(int)u_age]);
-            PlayManager.Instance.matBG.SetColor("_BottomColor", PlayManager.Instance.bottomBGColor[(int)u_age]);
+            PlayManager.Instance.matBG.SetColor("_TopColor", PlayManager.Instance.ageBGColor[(int)curAge]);
+            PlayManager.Instance.matBG.SetColor("_BottomColor", PlayManager.Instance.bottomBGColor[(int)curAge]);
 
             int rnd = UnityEngine.Random.Range(1, 3);
 			ageTopic.text = string.Empty;
@@ -156,16 +154,16 @@ public class AgeManager : MonoBehaviour {
 
 	public void UpdateTopic()
 	{
-		Age.TYPE u_age = TotalManager.instance.userData.curAge;
+		Age.TYPE curAge = TotalManager.instance.userData.curAge;
 		Age.TYPE age = TotalManager.instance.userData.selectedAge;
 		int level  = 0;
 		
 		// The topic counts landmarks out of 9. A finished era shows 9, a later era 0, and the
 		// current era its curLandmark, for example "name  4 / 9".
-		if(u_age > age)	{
-			level = 9;
+		if(curAge > age)	{
+			level = Define.LEN_LANDMARK;
 		}
-		else if (u_age < age) {
+		else if (curAge < age) {
 			level = 0;
 		}
 		else {

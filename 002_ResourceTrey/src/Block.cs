@@ -69,8 +69,7 @@ public class Block : MonoBehaviour {
         // matched or touched during the 0.1 s before it is destroyed.
         BoardManager.Instance.blocks[y, x] = null;
 
-        Collider2D col = gameObject.GetComponent<Collider2D>();
-        col.enabled = false;
+        gameObject.GetComponent<Collider2D>().enabled = false;
 
         GameObject fx = Instantiate(FxManager.Instance.FxHit);
         fx.transform.position = new Vector3(transform.position.x, transform.position.y, 0);
@@ -129,8 +128,7 @@ public class Block : MonoBehaviour {
 
     public void FocusMe()
     {
-        Vector3 pos = BoardManager.Instance.blocksPosition[y,x] + new Vector3(0, 0.7f, 0);
-        transform.position = pos;
+        transform.position = BoardManager.Instance.blocksPosition[y,x] + new Vector3(0, 0.7f, 0);
         transform.localScale = new Vector3(0.7f,0.7f, 1f);
         imgFront.GetComponent<SpriteRenderer>().sortingOrder = 3;
         imgSide.GetComponent<SpriteRenderer>().sortingOrder = 2;
@@ -155,15 +153,13 @@ public class Block : MonoBehaviour {
             // lower on z. The side image is pushed back 1 so it keeps its depth.
             transform.position = BoardManager.Instance.blocksPosition[y, x] + new Vector3(0,0, -1);
             imgSide.transform.localPosition = new Vector3(0, 0, 1);
-            BoxCollider2D bc = gameObject.GetComponent<BoxCollider2D>();
-            bc.size = new Vector2(2.4f, 3f);
+            gameObject.GetComponent<BoxCollider2D>().size = new Vector2(2.4f, 3f);
         }
         else
         {
             transform.position = BoardManager.Instance.blocksPosition[y, x] + new Vector3(0, 0, 0);
             imgSide.transform.localPosition = new Vector3(0, 0, 0);
-            BoxCollider2D bc = gameObject.GetComponent<BoxCollider2D>();
-            bc.size = new Vector2(1.2f, 1.5f);
+            gameObject.GetComponent<BoxCollider2D>().size = new Vector2(1.2f, 1.5f);
         }
     }
 

@@ -130,9 +130,9 @@ public class FirebaseManager : MonoBehaviour
 
         DatabaseReference reference = FirebaseDatabase.DefaultInstance.RootReference;
 
-        reference.Child("users").Child(FaceBookManager.instance.profileID).SetRawJsonValueAsync(strJson).ContinueWith(tasks =>
+        reference.Child("users").Child(FaceBookManager.instance.profileID).SetRawJsonValueAsync(strJson).ContinueWith(task =>
         {
-            if(tasks.IsFaulted || tasks.IsCanceled)
+            if(task.IsFaulted || task.IsCanceled)
             {
                 if (ActionFirebaseSetData != null)
                 {

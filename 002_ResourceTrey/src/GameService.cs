@@ -51,7 +51,7 @@ public class GameService : MonoBehaviour
 
             isLogin = true;
 
-            switch(batch)
+            switch(pendingScreen)
             {
                 case 1:
                     Social.ShowAchievementsUI();
@@ -62,7 +62,7 @@ public class GameService : MonoBehaviour
                     break;
             }
 
-            batch = 0;
+            pendingScreen = 0;
         }
         else
         {
@@ -70,7 +70,7 @@ public class GameService : MonoBehaviour
 
             isLogin = false;
 
-            if(batch != 0)
+            if(pendingScreen != 0)
             {
                 PlayManager.Instance.ShowPopup(TextLocalization.GetLocalText("CONNECT_FAIL"));
             }
@@ -82,7 +82,7 @@ public class GameService : MonoBehaviour
         return isLogin;
     }
 
-    private int batch = 0;
+    private int pendingScreen = 0;
 
     public void ShowAchievement()
     {
@@ -94,7 +94,7 @@ public class GameService : MonoBehaviour
         {
             EFDebug.Log("Player is not logged in");
 
-            batch = 1;
+            pendingScreen = 1;
 
             Connect();
             // The connect callback shows it once signed in.
@@ -117,7 +117,7 @@ public class GameService : MonoBehaviour
         }
         else
         {
-            batch = 2;
+            pendingScreen = 2;
 
             EFDebug.Log("Player is not logged in");
 

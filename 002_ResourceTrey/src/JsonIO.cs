@@ -90,9 +90,7 @@ public class JsonIO
 
       for(int i=0;i<jsonDataArray.Count;i++)
       {
-        int value = int.Parse( jsonDataArray[i].ToString());
-
-        data[i] = value;
+        data[i] = int.Parse( jsonDataArray[i].ToString());
       }
 
       return data;
@@ -115,22 +113,18 @@ public class JsonIO
     }
 
     JsonReader reader = new JsonReader(jsonTextAsset.text);
-    JsonData jsonData = JsonMapper.ToObject(reader);
-
-    return jsonData;
+    return JsonMapper.ToObject(reader);
   }
 
-  public static JsonData getTextAssetToJsonData(TextAsset jsonData)
+  public static JsonData getTextAssetToJsonData(TextAsset jsonTextAsset)
   {
-    if (jsonData == null)
+    if (jsonTextAsset == null)
     {
       return null;
     }
 
-    JsonReader reader = new JsonReader(jsonData.text);
-    JsonData jsonDatas = JsonMapper.ToObject(reader);
-
-    return jsonDatas;
+    JsonReader reader = new JsonReader(jsonTextAsset.text);
+    return JsonMapper.ToObject(reader);
   }
 
 
@@ -140,9 +134,7 @@ public class JsonIO
   public static JsonData getTextToJsonData(string text)
   {
     JsonReader reader = new JsonReader(text);
-    JsonData jsonData = JsonMapper.ToObject(reader);
-
-    return jsonData;
+    return JsonMapper.ToObject(reader);
   }
 
 

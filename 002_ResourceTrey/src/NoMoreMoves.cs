@@ -21,11 +21,11 @@ public class NoMoreMoves : MonoBehaviour {
     public void OnEnable()
     {
         // 아이템 유뮤 판단
-        int remainCnt = TotalManager.instance.userData.items[0];
+        int remainCnt = TotalManager.instance.userData.items[(int)UserData.ITEM.SHUFFLE];
         // Slot 0 of items is the shuffle count; a free shuffle is offered before an ad.
         if(remainCnt > 0)
         {
-            textNumShuffle.text = TotalManager.instance.userData.items[0] + "";
+            textNumShuffle.text = TotalManager.instance.userData.items[(int)UserData.ITEM.SHUFFLE] + "";
             btnShuffleWithItem.SetActive(true);
             btnShuffleWithAds.SetActive(false);
         }

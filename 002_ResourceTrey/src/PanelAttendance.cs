@@ -50,22 +50,22 @@ public class PanelAttendance : MonoBehaviour
         switch (attendNode.rewatdType)
         {
             case RewardCard.Reward.SHUFFLE:
-                TotalManager.instance.userData.items[0] += attendNode.value;
+                TotalManager.instance.userData.items[(int)UserData.ITEM.SHUFFLE] += attendNode.value;
                 break;
             case RewardCard.Reward.HINT:
-                TotalManager.instance.userData.items[1] += attendNode.value;
+                TotalManager.instance.userData.items[(int)UserData.ITEM.HINT] += attendNode.value;
                 break;
             case RewardCard.Reward.MAGIC:
-                TotalManager.instance.userData.items[2] += attendNode.value;
+                TotalManager.instance.userData.items[(int)UserData.ITEM.MAGIC] += attendNode.value;
                 break;
             case RewardCard.Reward.POINT:
                 isPoint = true;
                 PlayManager.Instance.DailyBonus(attendNode.value);
                 break;
             case RewardCard.Reward.SPECIAL:
-                TotalManager.instance.userData.items[0] += attendNode.value;
-                TotalManager.instance.userData.items[1] += attendNode.value;
-                TotalManager.instance.userData.items[2] += attendNode.value;
+                TotalManager.instance.userData.items[(int)UserData.ITEM.SHUFFLE] += attendNode.value;
+                TotalManager.instance.userData.items[(int)UserData.ITEM.HINT] += attendNode.value;
+                TotalManager.instance.userData.items[(int)UserData.ITEM.MAGIC] += attendNode.value;
                 break;
             case RewardCard.Reward.DOUBLE_POINT:
                 // Sets rather than adds, so an unused double point balance is replaced by 10.

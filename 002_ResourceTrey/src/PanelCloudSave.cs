@@ -32,7 +32,7 @@ public class PanelCloudSave : MonoBehaviour
         // Past the last age the display is capped at the final age with all 9 landmarks done.
         if (tAge >= (int)Age.TYPE.MAX) {
             tAge = (int)Age.TYPE.SPACE_AGE;
-            tLand = 9;
+            tLand = Define.LEN_LANDMARK;
         }
 
         textLocalData.text = TextLocalization.GetLocalText("AGE_" + tAge) + " " + tLand + " / 9" + "\nPoint : " + TotalManager.instance.userData.totalScore + "\nDate : " + DateTime.Now.ToString("MM/dd/yyyy HH:mm");
@@ -48,7 +48,7 @@ public class PanelCloudSave : MonoBehaviour
             tLand = (int)mJsonData["curLandmark"];
             if (tAge >= (int)Age.TYPE.MAX) {
                 tAge = (int)Age.TYPE.SPACE_AGE;
-                tLand = 9;
+                tLand = Define.LEN_LANDMARK;
             }
             int tScore = (int)mJsonData["totalScore"];
             // Stored date is parsed then shown in local time.
@@ -67,7 +67,7 @@ public class PanelCloudSave : MonoBehaviour
 
     // The static event outlives this panel, so its handler goes with it.
     void OnDestroy() {
-        FirebaseManager.ActionFirebaseSetData -= CB_FairebaseSetData;
+        FirebaseManager.ActionFirebaseSetData -= CB_FirebaseSetData;
     }
 
     public void OnButtonUpload() {
@@ -78,28 +78,28 @@ public class PanelCloudSave : MonoBehaviour
             StartCoroutine(ShowLoading());
             var tData = TotalManager.instance.userData.GetCloudSaveData();
             // Removing first keeps one handler however many uploads are asked for.
-            FirebaseManager.ActionFirebaseSetData -= CB_FairebaseSetData;
-            FirebaseManager.ActionFirebaseSetData += CB_FairebaseSetData;
+            FirebaseManager.ActionFirebaseSetData -= CB_FirebaseSetData;
+            FirebaseManager.ActionFirebaseSetData += CB_FirebaseSetData;
             FirebaseManager.instance.SetServerData(tData);
         }, () => {
             isBackKeyLock = false;
         });
     }
 
-    public void CB_FairebaseSetData(bool result) {
+    public void CB_FirebaseSetData(bool result) {
         // An answer that comes before the loading shows stops it from showing afterwards.
         StopAllCoroutines();
         Destroy(loading);
         loading = null;
         PlayManager.Instance.isLoading = false;
-        EFDebug.Log("CB_FairebaseGetData : " + result);
+        EFDebug.Log("CB_FirebaseGetData : " + result);
         if (result) {
-            EFDebug.Log("CB_FairebaseGetData : UploadCloudSave");
+            EFDebug.Log("CB_FirebaseGetData : UploadCloudSave");
             int tAge = (int)TotalManager.instance.userData.curAge;
             int tLand = TotalManager.instance.userData.curLandmark;
             if (tAge >= (int)Age.TYPE.MAX) {
                 tAge = (int)Age.TYPE.SPACE_AGE;
-                tLand = 9;
+                tLand = Define.LEN_LANDMARK;
             }
             textServerData.text = TextLocalization.GetLocalText("AGE_" + tAge) + " " + tLand + " / 9"
                               + "\nPoint : " + TotalManager.instance.userData.totalScore

@@ -35,12 +35,12 @@ public class PanelDailyReward : MonoBehaviour
         yield return new WaitForSeconds(1f);
         for (int i = 0; i < rewardCards.Length; i++) {
             // Holds the laid-out position; cards start at posOffset and fly back to it.
-            Vector3 v3Scale = rewardCards[i].transform.position;
+            Vector3 v3Pos = rewardCards[i].transform.position;
             rewardCards[i].transform.position = posOffset.position;
             rewardCards[i].SetActive(true);
             rewardCards[i].GetComponent<Button>().interactable = false;
             iTween.ScaleTo(rewardCards[i], iTween.Hash("scale", new Vector3(1, 1, 1), "time", 0.5f));
-            iTween.MoveTo(rewardCards[i], iTween.Hash("position", v3Scale, "time", 0.5f, "easetype", "easeOutBack", "delay", 0.5f));
+            iTween.MoveTo(rewardCards[i], iTween.Hash("position", v3Pos, "time", 0.5f, "easetype", "easeOutBack", "delay", 0.5f));
         }
         // Cards stay locked until the 0.5 s delay plus 0.5 s move have finished.
         yield return new WaitForSeconds(1);
@@ -52,16 +52,16 @@ public class PanelDailyReward : MonoBehaviour
         btnReward.SetActive(false);
         btnRewardOneMore.SetActive(false);
         for (int i = 0; i < rewardCards.Length; i++) {
-            RewardCard rward = rewardCards[i].GetComponent<RewardCard>();
+            RewardCard rewardCard = rewardCards[i].GetComponent<RewardCard>();
             // Only unopened cards are closed and shuffled; already picked cards keep their face.
-            if (!rward.isOpened) {
-                rward.CloseCard();
+            if (!rewardCard.isOpened) {
+                rewardCard.CloseCard();
             }
         }
         yield return new WaitForSeconds(1f);
         for (int i = 0; i < rewardCards.Length; i++) {
-            RewardCard rward = rewardCards[i].GetComponent<RewardCard>();
-            if (!rward.isOpened) {
+            RewardCard rewardCard = rewardCards[i].GetComponent<RewardCard>();
+            if (!rewardCard.isOpened) {
                 Vector3 v3Pos = rewardCards[i].transform.position;
                 iTween.MoveTo(rewardCards[i], iTween.Hash("position", posOffset.position, "time", 0.5f, "easetype", "easeOutBack"));
                 iTween.MoveTo(rewardCards[i], iTween.Hash("position", v3Pos, "time", 0.5f, "easetype", "easeOutBack", "delay", 0.5f));
@@ -76,14 +76,14 @@ public class PanelDailyReward : MonoBehaviour
     /// </summary>
     public void OnButtonSelectCard(int index) {
         for (int i = 0; i < rewardCards.Length; i++) {
-            RewardCard rward = rewardCards[i].GetComponent<RewardCard>();
-            if (!rward.isOpened) {
+            RewardCard rewardCard = rewardCards[i].GetComponent<RewardCard>();
+            if (!rewardCard.isOpened) {
                 if (i == index) {
-                    rward.OpenCard(true);
-                    curRewards.Add(rward.rewardInfo);
+                    rewardCard.OpenCard(true);
+                    curRewards.Add(rewardCard.rewardInfo);
                 }
                 else {
-                    rward.OpenCard(false);
+                    rewardCard.OpenCard(false);
                 }
             }
             rewardCards[i].GetComponent<Button>().interactable = false;
@@ -100,22 +100,22 @@ public class PanelDailyReward : MonoBehaviour
                 case RewardCard.Reward.SHUFFLE:
                     // Items index 0, 1 and 2 are shuffle, hint and magic; SPECIAL adds the value
                     // to all three.
-                    TotalManager.instance.userData.items[0] += reward.value;
+                    TotalManager.instance.userData.items[(int)UserData.ITEM.SHUFFLE] += reward.value;
                     break;
                 case RewardCard.Reward.HINT:
-                    TotalManager.instance.userData.items[1] += reward.value;
+                    TotalManager.instance.userData.items[(int)UserData.ITEM.HINT] += reward.value;
                     break;
                 case RewardCard.Reward.MAGIC:
-                    TotalManager.instance.userData.items[2] += reward.value;
+                    TotalManager.instance.userData.items[(int)UserData.ITEM.MAGIC] += reward.value;
                     break;
                 case RewardCard.Reward.POINT:
                     isDailyBonus = true;
                     dailyBonusPoints += reward.value;
                     break;
                 case RewardCard.Reward.SPECIAL:
-                    TotalManager.instance.userData.items[0] += reward.value;
-                    TotalManager.instance.userData.items[1] += reward.value;
-                    TotalManager.instance.userData.items[2] += reward.value;
+                    TotalManager.instance.userData.items[(int)UserData.ITEM.SHUFFLE] += reward.value;
+                    TotalManager.instance.userData.items[(int)UserData.ITEM.HINT] += reward.value;
+                    TotalManager.instance.userData.items[(int)UserData.ITEM.MAGIC] += reward.value;
                     break;
                 default:
                     break;

@@ -36,28 +36,28 @@ public class PanelPause : MonoBehaviour
     {
         if (!TotalManager.instance.settingData.isBGM)
         {
-            ColorBlock temp1 = btnBGM.colors;
-            temp1.normalColor = disableColor;
-            btnBGM.colors = temp1;
+            ColorBlock colors = btnBGM.colors;
+            colors.normalColor = disableColor;
+            btnBGM.colors = colors;
         }
         else
         {
-            ColorBlock temp1 = btnBGM.colors;
-            temp1.normalColor = enableColor;
-            btnBGM.colors = temp1;
+            ColorBlock colors = btnBGM.colors;
+            colors.normalColor = enableColor;
+            btnBGM.colors = colors;
         }
 
         if (!TotalManager.instance.settingData.isSoundFX)
         {
-            ColorBlock temp2 = btnSoundFX.colors;
-            temp2.normalColor = disableColor;
-            btnSoundFX.colors = temp2;
+            ColorBlock colors = btnSoundFX.colors;
+            colors.normalColor = disableColor;
+            btnSoundFX.colors = colors;
         }
         else
         {
-            ColorBlock temp2 = btnSoundFX.colors;
-            temp2.normalColor = enableColor;
-            btnSoundFX.colors = temp2;
+            ColorBlock colors = btnSoundFX.colors;
+            colors.normalColor = enableColor;
+            btnSoundFX.colors = colors;
         }
     }
 

@@ -118,44 +118,44 @@ public class PanelSetting : MonoBehaviour
     {
         if (!TotalManager.instance.settingData.isBGM)
         {
-            ColorBlock temp1 = btnBGM.colors;
-            temp1.normalColor = disableColor;
-            btnBGM.colors = temp1;
+            ColorBlock colors = btnBGM.colors;
+            colors.normalColor = disableColor;
+            btnBGM.colors = colors;
         }
         else
         {
-            ColorBlock temp1 = btnBGM.colors;
-            temp1.normalColor = enableColor;
-            btnBGM.colors = temp1;
+            ColorBlock colors = btnBGM.colors;
+            colors.normalColor = enableColor;
+            btnBGM.colors = colors;
         }
 
         if (!TotalManager.instance.settingData.isSoundFX)
         {
-            ColorBlock temp2 = btnSoundFX.colors;
-            temp2.normalColor = disableColor;
-            btnSoundFX.colors = temp2;
+            ColorBlock colors = btnSoundFX.colors;
+            colors.normalColor = disableColor;
+            btnSoundFX.colors = colors;
         }
         else
         {
-            ColorBlock temp2 = btnSoundFX.colors;
-            temp2.normalColor = enableColor;
-            btnSoundFX.colors = temp2;
+            ColorBlock colors = btnSoundFX.colors;
+            colors.normalColor = enableColor;
+            btnSoundFX.colors = colors;
         }
 
         // The effects button also swaps its label key between FX_ON and FX_OFF and redraws it.
         if (!TotalManager.instance.settingData.isBGFX)
         {
-            ColorBlock temp2 = btnBGFX.colors;
-            temp2.normalColor = disableColor;
-            btnBGFX.colors = temp2;
+            ColorBlock colors = btnBGFX.colors;
+            colors.normalColor = disableColor;
+            btnBGFX.colors = colors;
             tlFx.strKey = "FX_OFF";
             tlFx.SetLocalizationText();
         }
         else
         {
-            ColorBlock temp2 = btnBGFX.colors;
-            temp2.normalColor = enableColor;
-            btnBGFX.colors = temp2;
+            ColorBlock colors = btnBGFX.colors;
+            colors.normalColor = enableColor;
+            btnBGFX.colors = colors;
             tlFx.strKey = "FX_ON";
             tlFx.SetLocalizationText();
         }
@@ -190,8 +190,8 @@ public class PanelSetting : MonoBehaviour
     void OnDestroy()
     {
         FaceBookManager.ActionFacebookLogin -= facebookLoginHandler;
-        FirebaseManager.ActionFirebaseLogin -= CB_FairebaseLogin;
-        FirebaseManager.ActionFirebaseGetData -= CB_FairebaseGetData;
+        FirebaseManager.ActionFirebaseLogin -= CB_FirebaseLogin;
+        FirebaseManager.ActionFirebaseGetData -= CB_FirebaseGetData;
     }
 
     void Update()
@@ -333,8 +333,8 @@ public class PanelSetting : MonoBehaviour
     public void OnButtonCloudSave()
     {
         StartCoroutine(ShowLoading());
-        FirebaseManager.ActionFirebaseLogin -= CB_FairebaseLogin;
-        FirebaseManager.ActionFirebaseLogin += CB_FairebaseLogin;
+        FirebaseManager.ActionFirebaseLogin -= CB_FirebaseLogin;
+        FirebaseManager.ActionFirebaseLogin += CB_FirebaseLogin;
         // This needs a Facebook token and is only reachable after a successful login.
         FirebaseManager.instance.Login(FaceBookManager.instance.accessToken.TokenString);
     }
@@ -345,15 +345,15 @@ public class PanelSetting : MonoBehaviour
         Instantiate(prefPanelPrivacy, PlayManager.Instance.popupCanvas.transform);
     }
 
-    public void CB_FairebaseLogin(bool result)
+    public void CB_FirebaseLogin(bool result)
     {
         // Unsubscribing first makes this callback run once per login request.
-        FirebaseManager.ActionFirebaseLogin -= CB_FairebaseLogin;
-        EFDebug.Log("CB_FairebaseLogin : " + result);
+        FirebaseManager.ActionFirebaseLogin -= CB_FirebaseLogin;
+        EFDebug.Log("CB_FirebaseLogin : " + result);
         if (result)
         {
-            FirebaseManager.ActionFirebaseGetData -= CB_FairebaseGetData;
-            FirebaseManager.ActionFirebaseGetData += CB_FairebaseGetData;
+            FirebaseManager.ActionFirebaseGetData -= CB_FirebaseGetData;
+            FirebaseManager.ActionFirebaseGetData += CB_FirebaseGetData;
             FirebaseManager.instance.GetServerData();
         }
         else
@@ -365,19 +365,19 @@ public class PanelSetting : MonoBehaviour
         }
     }
 
-    public void CB_FairebaseGetData(bool result)
+    public void CB_FirebaseGetData(bool result)
     {
         // The loading overlay is removed whatever the result, before the cloud panel or the error
         // appears.
         Destroy(loading);
         loading = null;
         PlayManager.Instance.isLoading = false;
-        EFDebug.Log("CB_FairebaseGetData : " + result);
+        EFDebug.Log("CB_FirebaseGetData : " + result);
         if (result)
         {
             // Marking a child panel as open stops Escape here from closing settings beneath it.
             PlayManager.Instance.isSettingOnPopup = true;
-            EFDebug.Log("CB_FairebaseGetData : OpenCloudSave");
+            EFDebug.Log("CB_FirebaseGetData : OpenCloudSave");
             Instantiate(prefPanelCloudSave, PlayManager.Instance.popupCanvas.transform);
         }
         else

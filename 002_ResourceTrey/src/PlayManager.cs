@@ -282,9 +282,9 @@ public class PlayManager : MonoBehaviour
 
     public void UpdateItem()
     {
-        textItemNum[0].text = TotalManager.instance.userData.items[0] + string.Empty;
-        textItemNum[1].text = TotalManager.instance.userData.items[1] + string.Empty;
-        textItemNum[2].text = TotalManager.instance.userData.items[2] + string.Empty;
+        textItemNum[0].text = TotalManager.instance.userData.items[(int)UserData.ITEM.SHUFFLE] + string.Empty;
+        textItemNum[1].text = TotalManager.instance.userData.items[(int)UserData.ITEM.HINT] + string.Empty;
+        textItemNum[2].text = TotalManager.instance.userData.items[(int)UserData.ITEM.MAGIC] + string.Empty;
     }
 
 
@@ -1067,7 +1067,7 @@ public class PlayManager : MonoBehaviour
         if(state != PlayManager.STATE.PLAY || BoardManager.Instance.isLastBlock)
             return;
 
-        if (TotalManager.instance.userData.items[0] <= 0)
+        if (TotalManager.instance.userData.items[(int)UserData.ITEM.SHUFFLE] <= 0)
 		{
             Instantiate(prefPanelShop, popupCanvas.transform);
 			return;
@@ -1077,7 +1077,7 @@ public class PlayManager : MonoBehaviour
         if (nowUsingItem)
             return;
         StartCoroutine(_WaitItem());
-		TotalManager.instance.userData.items[0] -= 1;        
+		TotalManager.instance.userData.items[(int)UserData.ITEM.SHUFFLE] -= 1;        
 		BoardManager.Instance.ShuffleBlocks();				
         UpdateItem();
         TotalManager.instance.userData.Save();
@@ -1087,7 +1087,7 @@ public class PlayManager : MonoBehaviour
     {
         if (state != PlayManager.STATE.PLAY)
             return;
-        if (TotalManager.instance.userData.items[2] <= 0)
+        if (TotalManager.instance.userData.items[(int)UserData.ITEM.MAGIC] <= 0)
         {
             Instantiate(prefPanelShop, popupCanvas.transform);
             return;
@@ -1095,7 +1095,7 @@ public class PlayManager : MonoBehaviour
         if (nowUsingItem)
             return;
         StartCoroutine(_WaitItem());
-        TotalManager.instance.userData.items[2] -= 1;
+        TotalManager.instance.userData.items[(int)UserData.ITEM.MAGIC] -= 1;
         BoardManager.Instance.MagicChain();
         UpdateItem();
         TotalManager.instance.userData.Save();
@@ -1107,7 +1107,7 @@ public class PlayManager : MonoBehaviour
         {
             return;
         }
-		if (TotalManager.instance.userData.items[1] <= 0)
+		if (TotalManager.instance.userData.items[(int)UserData.ITEM.HINT] <= 0)
         {
             Instantiate(prefPanelShop, popupCanvas.transform);
             return;

@@ -100,7 +100,7 @@ public class TotalManager : MonoBehaviour
         int count = json["LANDMARK"].Count;
         JsonData data = json["LANDMARK"];
 
-        landMarks = new LandMark[count / 9, 9];
+        landMarks = new LandMark[count / Define.LEN_LANDMARK, Define.LEN_LANDMARK];
 
         for (int i = 0; i < count; i++)
         {
@@ -111,7 +111,7 @@ public class TotalManager : MonoBehaviour
             var exp = (int)item["EXP"];
             string key = (string)item["NAME_KEY"];
 
-            landMarks[i / 9, i % 9] = new LandMark(age, lv, exp, key);
+            landMarks[i / Define.LEN_LANDMARK, i % Define.LEN_LANDMARK] = new LandMark(age, lv, exp, key);
         }
 
         json.Clear();

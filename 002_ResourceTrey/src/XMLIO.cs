@@ -15,21 +15,17 @@ public class XMLIO
     {
 
         UTF8Encoding encoding = new UTF8Encoding();
-        string constructedString = encoding.GetString(characters);
-        return constructedString;
+        return encoding.GetString(characters);
     }
 
     public static Byte[] StringToUTF8ByteArray(string pXmlString)
     {
         UTF8Encoding encoding = new UTF8Encoding();
-        Byte[] byteArray = encoding.GetBytes(pXmlString);
-        return byteArray;
+        return encoding.GetBytes(pXmlString);
     }
 
     public static string serializeXml(System.Object objData, string typeName)
     {
-        string serializationData = null;
-
         // typeName must be a name Type.GetType can resolve; if it does not, type is null and the
         // XmlSerializer constructor throws.
         Type type = Type.GetType(typeName);
@@ -44,9 +40,7 @@ public class XMLIO
 
         // 메모리 스트림의 내용을 바이트 배열로 변환한 뒤 바이트 배열에 있는 문자열 데이터를 
         // UTF8 바이트 배열을 문자열로 변환해 주는 함수를 이용해 문자열로 변환
-        serializationData = UTF8ByteArrayToString(memoryStream.ToArray());
-
-        return serializationData;
+        return UTF8ByteArrayToString(memoryStream.ToArray());
     }
 
     public static object deserializeObject(string xmlData, string typeName)
@@ -82,16 +76,16 @@ public class XMLIO
         string dir = Application.persistentDataPath;
 
         StreamWriter writer;
-        FileInfo t = new FileInfo(dir + "/" + fileName);
-        if (!t.Exists)
+        FileInfo file = new FileInfo(dir + "/" + fileName);
+        if (!file.Exists)
         {
-            writer = t.CreateText();
+            writer = file.CreateText();
         }
         else
         {
             // The old file is deleted before the new text is written, so only the new XML remains.
-            t.Delete();
-            writer = t.CreateText();
+            file.Delete();
+            writer = file.CreateText();
         }
 
         writer.Write(xmlData);
@@ -100,27 +94,27 @@ public class XMLIO
 
     /// <summary>
     /// Returns null when the file is missing or empty; otherwise the caller casts the result to the
-    /// type named by typeNam.
+    /// type named by typeName.
     /// </summary>
-    public static object loadXML(string fileName,string typeNam)
+    public static object loadXML(string fileName,string typeName)
     {
         string dir = Application.persistentDataPath;
-        StreamReader r;
+        StreamReader reader;
         if (File.Exists(dir + "/" + fileName))
         {
-            r = File.OpenText(dir + "/" + fileName);
+            reader = File.OpenText(dir + "/" + fileName);
         }
         else
         {
             return null;
         }
-        string _info = r.ReadToEnd();
-        r.Close();
-        if (string.IsNullOrEmpty(_info))
+        string xmlData = reader.ReadToEnd();
+        reader.Close();
+        if (string.IsNullOrEmpty(xmlData))
         {
             return null;
         }
-        return deserializeObject(_info, typeNam);
+        return deserializeObject(xmlData, typeName);
     }
 
     public static void ES2EncryptSaveXML(System.Object objData, string fileName, string typeName, string password)
@@ -133,13 +127,13 @@ public class XMLIO
         ES2.Save(xmlData, fileName + "?encrypt=true&password=" + password);
     }
 
-    public static object ES2EncryptloadXML(string fileName, string typeNam, string password)
+    public static object ES2EncryptloadXML(string fileName, string typeName, string password)
     {
         //하나의 xml 파일로서만 활용되므로, 한 번에 소스코드로서 처리한다.
         if (ES2.Exists(fileName))
         {
             string xmlData = ES2.Load<string>(fileName + "?encrypt=true&password=" + password);
-            return deserializeObject(xmlData, typeNam);
+            return deserializeObject(xmlData, typeName);
         }
 
         return null;
