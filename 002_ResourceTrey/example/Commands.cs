@@ -30,25 +30,25 @@ public static class Commands
         }
     }
 
-    static string Execute(string[] w)
+    static string Execute(string[] words)
     {
-        if (w.Length == 0) return "";
-        string arg = w.Length > 1 ? w[1] : null, output = "";
+        if (words.Length == 0) return "";
+        string arg = words.Length > 1 ? words[1] : null, output = "";
         var choices = new Dictionary<string, string[]> { ["swipe"] = new[] { "left", "right" }, ["focus"] = new[] { "on", "off" },
             ["net"] = new[] { "on", "off" }, ["ads"] = new[] { "on", "off" } };
-        if (choices.TryGetValue(w[0], out var allowed) && !allowed.Contains(arg)) return w[0] + " " + string.Join("|", allowed) + "\n";
-        switch (w[0])
+        if (choices.TryGetValue(words[0], out var allowed) && !allowed.Contains(arg)) return words[0] + " " + string.Join("|", allowed) + "\n";
+        switch (words[0])
         {
             case "wait": Wait(Num(arg)); return "";
-            case "press": output = Press(arg, w.Skip(2).ToArray()); break;
-            case "tap": output = Tap(int.Parse(w[1]), int.Parse(w[2])); break;
+            case "press": output = Press(arg, words.Skip(2).ToArray()); break;
+            case "tap": output = Tap(int.Parse(words[1]), int.Parse(words[2])); break;
             case "swipe": output = OnLoop(() => Swipe(arg == "left")); break;
             case "key": Engine.PressKey(arg == "escape" ? KeyCode.Escape : (KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); Engine.Frame(); break;
             case "focus": output = OnLoop(() => Focus(arg == "on")); break;
             case "net": Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
             case "ads": IronSource.AdsAvailable = arg != "off"; break;
             case "look": return Look();
-            default: return "unknown command: " + w[0] + "\n";
+            default: return "unknown command: " + words[0] + "\n";
         }
         for (int i = 0; i < FramesAfter; i++) Engine.Frame();
         return output;

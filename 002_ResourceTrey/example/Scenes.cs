@@ -315,7 +315,7 @@ public static class Scenes
             age.txetNameLocked = Label("txetNameLocked", age.gameObject);
             age.city = New("city", age.gameObject);
             Add<Image>(age.city);
-            age.landMarks = Enumerable.Range(0, 9).Select(n =>
+            age.landMarks = Enumerable.Range(0, Define.LEN_LANDMARK).Select(n =>
             {
                 var node = Fill(New<LandMarkNode>("LandMark" + n, age.city));
                 Add<Image>(node.gameObject);
@@ -463,9 +463,9 @@ public static class Scenes
         bm.prefBlock = tile;
         bm.cursorF = New("cursorF", bm.gameObject, false);
         bm.cursorS = New("cursorS", bm.gameObject, false);
-        var none = Fill(New<NoMoreMoves>("NoMoreMoves", pm.UICanvasOver, false));
-        none.textNumShuffle.transform.SetParent(none.btnShuffleWithItem.transform, false);
-        bm.noMoreMoves = none.gameObject;
+        var noMoreMoves = Fill(New<NoMoreMoves>("NoMoreMoves", pm.UICanvasOver, false));
+        noMoreMoves.textNumShuffle.transform.SetParent(noMoreMoves.btnShuffleWithItem.transform, false);
+        bm.noMoreMoves = noMoreMoves.gameObject;
         Fill(bm, "sprBlocks:24");
     }
 

@@ -234,7 +234,7 @@ public class AdsManager : MonoBehaviour
     /// <summary>
     /// The tracking tag is sent to Adjust only when an ad is actually shown.
     /// </summary>
-    public void ShowRewardedAd(string trakingTag)
+    public void ShowRewardedAd(string trackingTag)
     {
         bool readyAd = ReadyRewardAd();
         EFDebug.Log("ShowRewardedAd() : " + readyAd);
@@ -245,7 +245,7 @@ public class AdsManager : MonoBehaviour
             PlayManager.protectADThisTurn = true;
             IronSource.Agent.showRewardedVideo();
 
-            AdjustEvent reward = new AdjustEvent(trakingTag);
+            AdjustEvent reward = new AdjustEvent(trackingTag);
             Adjust.trackEvent(reward);
         }            
         else
@@ -260,9 +260,7 @@ public class AdsManager : MonoBehaviour
     }
     public bool ReadyRewardAd()
     {
-        bool readyAd = IronSource.Agent.isRewardedVideoAvailable();
-
-        return readyAd;
+        return IronSource.Agent.isRewardedVideoAvailable();
     }
 
     public void ShowInterstitialAd()

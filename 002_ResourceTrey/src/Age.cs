@@ -58,7 +58,7 @@ public class Age : MonoBehaviour {
 	{
 		// Eras up to and including the reached era show their city. Later eras show only the
 		// locked name.
-		if ((int)age <= (int)TotalManager.instance.userData.curAge)
+		if (age <= TotalManager.instance.userData.curAge)
 		{
 			txetNameLocked.gameObject.SetActive (false);
 			city.SetActive (true);
@@ -72,27 +72,27 @@ public class Age : MonoBehaviour {
 		SetLevel ();
 		for (int i = 0; i < landMarks.Length; i++)
 		{
-			LandMarkNode n = landMarks[i].GetComponent<LandMarkNode> ();
+			LandMarkNode node = landMarks[i].GetComponent<LandMarkNode> ();
 
-			n.age = age;
-			n.level = i;
-			n.nameTag = TotalManager.instance.landMarks[(int)n.age, n.level].nameTag;
-			n.needExp = TotalManager.instance.landMarks[(int)n.age,n.level].needExp;
+			node.age = age;
+			node.level = i;
+			node.nameTag = TotalManager.instance.landMarks[(int)node.age, node.level].nameTag;
+			node.needExp = TotalManager.instance.landMarks[(int)node.age,node.level].needExp;
 
 			// Landmarks below level are built and full. The one at level takes the saved partial
 			// exp, and those above start empty and hidden.
 			if (level > i) {
-				n.isBuild = true;
+				node.isBuild = true;
 				landMarks [i].SetActive (true);
-				n.curExp = n.needExp;
+				node.curExp = node.needExp;
 			} else {
 				if (level == i) {
-					n.curExp = expForCurLandMark;
+					node.curExp = expForCurLandMark;
 				} else {
-					n.curExp = 0;
+					node.curExp = 0;
 				}
 					
-				n.isBuild = false;
+				node.isBuild = false;
 				landMarks [i].SetActive (false);
 			}
 		}
@@ -105,7 +105,7 @@ public class Age : MonoBehaviour {
 		// A finished era counts all 9 landmarks as built. Only the current era reads saved
 		// landmark progress and need.
 		if (curAge > age) {
-			level = 9;
+			level = Define.LEN_LANDMARK;
 		}
 		else if (curAge < age){
 			level = 0;
@@ -133,7 +133,7 @@ public class Age : MonoBehaviour {
 		landMark.curExp += addExp;
 
 
-		expBalloon.GetComponent<ExpBalloon> ().AddPecent (curExp,addExp,needExp);
+		expBalloon.GetComponent<ExpBalloon> ().AddPercent (curExp,addExp,needExp);
 
 		Transform trDest = expBalloon.GetComponent<ExpBalloon>().pointDest;
 
@@ -217,7 +217,7 @@ public class Age : MonoBehaviour {
 		balloon.transform.SetParent(gameObject.transform);
 
 		balloon.SetActive (true);
-		balloon.GetComponent<ExpBalloon> ().InitPecent (expForCurLandMark,needForCurLandMark);
+		balloon.GetComponent<ExpBalloon> ().InitPercent (expForCurLandMark,needForCurLandMark);
 	}
 
 	public void BuildLandMark(){

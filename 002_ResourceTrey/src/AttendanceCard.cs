@@ -18,8 +18,8 @@ public class AttendanceCard : MonoBehaviour {
 	/// A collected card has its Animator switched off so the check mark and dark overlay stay as
 	/// set here and no animation overrides them.
 	/// </summary>
-	public void Init(bool aleadyGet){
-		if (aleadyGet) {
+	public void Init(bool alreadyGot){
+		if (alreadyGot) {
 			GetComponent<Animator> ().enabled = false;
 			imgCheck.gameObject.SetActive (true);
 			imgBlack.SetActive (true);

@@ -234,9 +234,9 @@ public class AudioManager : MonoBehaviour
 
         audioList = new Dictionary<string, AudioInfo>();
 
-        foreach (string index in keys)
+        foreach (string key in keys)
         {
-            JsonData item = itemData[index];
+            JsonData item = itemData[key];
             if (item == null)
                 continue;
 
@@ -248,8 +248,7 @@ public class AudioManager : MonoBehaviour
 
             if (audioInfo.playType != PlayType.BG_LOOP)
             {
-                AudioClip audioClip = ResourceTrey.ResourceTrey.Load<AudioClip>("Sounds/" + audioInfo.fileName);
-                audioInfo.audioClip = audioClip;
+                audioInfo.audioClip = ResourceTrey.ResourceTrey.Load<AudioClip>("Sounds/" + audioInfo.fileName);
             }
             else
             {
@@ -258,7 +257,7 @@ public class AudioManager : MonoBehaviour
             }
 
             // Keys come from the JSON object; a duplicate key would make Add throw.
-            audioList.Add(index, audioInfo);
+            audioList.Add(key, audioInfo);
         }
         #endregion
     }
@@ -289,19 +288,19 @@ public class AudioManager : MonoBehaviour
         AudioInfo audioInfo = GetAudioInfo(key);
         if (audioInfo != null)
         {
-            AudioSource tempAudioSorece = audioSource;
+            AudioSource tempAudioSource = audioSource;
             // 오디오 소스가 없으면 타입으로 구분한다.
-            if (tempAudioSorece == null)
+            if (tempAudioSource == null)
             {
                 if (audioInfo.playType == PlayType.BG_LOOP || audioInfo.playType == PlayType.BG_ONCE)
                 {
                     // Remembered so the last BGM key is known after StopBG(true).
                     curBGMKey = key;
-                    tempAudioSorece = audioSourceBG;
+                    tempAudioSource = audioSourceBG;
                 }
                 else
                 {
-                    tempAudioSorece = audioSourceFX;
+                    tempAudioSource = audioSourceFX;
                 }
             }
 
@@ -316,25 +315,25 @@ public class AudioManager : MonoBehaviour
 
                 // Comparing clips means the same track restarts from where it is rather than being
                 // swapped.
-                if (tempAudioSorece.clip != audioInfo.audioClip)
+                if (tempAudioSource.clip != audioInfo.audioClip)
                 {
                     // BG 사운드는 다른 BG사운드와 다를 경우 새로 셋팅하고 틀어준다.
                     curBGMKey = key;
-                    tempAudioSorece.clip = audioInfo.audioClip;
-                    tempAudioSorece.loop = (audioInfo.playType == PlayType.BG_LOOP) ? true : false;
-                    tempAudioSorece.volume = 1f;
-                    tempAudioSorece.Play();
+                    tempAudioSource.clip = audioInfo.audioClip;
+                    tempAudioSource.loop = audioInfo.playType == PlayType.BG_LOOP;
+                    tempAudioSource.volume = 1f;
+                    tempAudioSource.Play();
                 }
                 else
                 {
                     // BG 사운드는 다른 BG사운드와 같을 경우 재생만 시킨다.
-                    tempAudioSorece.volume = 1f;
-                    tempAudioSorece.Play();
+                    tempAudioSource.volume = 1f;
+                    tempAudioSource.Play();
                 }
 
                 // Enable이 false면 무조건 정지 시킨다.
                 if (!enableBG)
-                    tempAudioSorece.Pause();
+                    tempAudioSource.Pause();
             }
             else if (audioInfo.playType == PlayType.FX_LOOP)
             {
@@ -342,16 +341,16 @@ public class AudioManager : MonoBehaviour
                 if (!enableFX) return;
 
                 // FX 사운드 LOOP
-                tempAudioSorece.clip = audioInfo.audioClip;
-                tempAudioSorece.loop = true;
-                tempAudioSorece.Play();
+                tempAudioSource.clip = audioInfo.audioClip;
+                tempAudioSource.loop = true;
+                tempAudioSource.Play();
             }
             else
             {
                 if (!enableFX) return;
 
                 // FX 사운드 1회
-                tempAudioSorece.PlayOneShot(audioInfo.audioClip);
+                tempAudioSource.PlayOneShot(audioInfo.audioClip);
             }
         }
         else

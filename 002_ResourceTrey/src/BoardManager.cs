@@ -189,7 +189,7 @@ public class BoardManager : MonoBehaviour
     /// </summary>
     public bool CanJoin(Block a, Block b)
     {
-        for (int d = 0; d < 4; d++)
+        for (int d = 0; d < DY.Length; d++)
         {
             if (Follow(a.y, a.x, d, 1, b))
                 return true;

@@ -14,9 +14,9 @@ public class CameraResolution : MonoBehaviour
 	/// </summary>
 	public void Zoom ( float cameraSize )
   {
-    float currentResolution = (float)Screen.width;
-    float height = (float)Screen.height;
-    float devideResolution = 1f - (currentResolution / height);
+    float width = Screen.width;
+    float height = Screen.height;
+    float devideResolution = 1f - (width / height);
 
     // Moves the ratio three quarters of the way toward 0.5, damping the aspect effect.
     devideResolution = devideResolution + (0.5f - devideResolution ) * 0.75f;

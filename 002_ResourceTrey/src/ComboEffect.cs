@@ -52,8 +52,8 @@ public class ComboEffect : MonoBehaviour
             imgNumber10.gameObject.SetActive(true);
             imgNumber01.gameObject.SetActive(true);
 
-            int f = combo / 10 % 10;
-            imgNumber10.sprite = arrSpr[f];
+            int tens = combo / 10 % 10;
+            imgNumber10.sprite = arrSpr[tens];
             imgNumber01.sprite = arrSpr[combo % 10];
         }
 

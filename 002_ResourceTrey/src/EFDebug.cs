@@ -8,7 +8,7 @@ public class EFDebug {
   public const bool LOG = true;
   private const bool LOG_WARNING = true;
   private const bool LOG_INFO = true;
-  private const bool LOG_VERBORE = true;
+  private const bool LOG_VERBOSE = true;
   private const bool LOG_ERROR = true;
   private const bool LOG_HTTP = true;
 

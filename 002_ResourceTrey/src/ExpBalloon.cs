@@ -13,7 +13,7 @@ public class ExpBalloon : MonoBehaviour
         ActiveButton(false);
     }
 
-    public void InitPecent(int curPoint, int maxPoint)
+    public void InitPercent(int curPoint, int maxPoint)
     {
         // maxPoint of zero gives infinity or NaN; the clamp keeps the gauge at most full.
         float per = (float)curPoint / maxPoint;
@@ -22,7 +22,7 @@ public class ExpBalloon : MonoBehaviour
         percent.text = (int)(per*100) + "%";
     }
 
-    public void AddPecent(int curPoint, int addPoint, int maxPoint)
+    public void AddPercent(int curPoint, int addPoint, int maxPoint)
     {
         // Only the upper end is clamped; the animation starts after a one second delay and runs
         // for one second.

@@ -65,10 +65,10 @@ public class FileIO
     
     BinaryFormatter bformatter = new BinaryFormatter();
     
-    using FileStream fileStrem = File.Create(fullpath);
+    using FileStream fileStream = File.Create(fullpath);
     
-    bformatter.Serialize(fileStrem,objData);
-    fileStrem.Close();      
+    bformatter.Serialize(fileStream,objData);
+    fileStream.Close();      
     
   }
 
@@ -79,10 +79,10 @@ public class FileIO
     BinaryFormatter bformatter = new BinaryFormatter();
     
     // Save file
-    using FileStream fileStrem = File.Create(PathCombine(path,filename));
+    using FileStream fileStream = File.Create(PathCombine(path,filename));
     
-    bformatter.Serialize(fileStrem,objData);
-    fileStrem.Close();      
+    bformatter.Serialize(fileStream,objData);
+    fileStream.Close();      
     
   }
 
@@ -92,11 +92,11 @@ public class FileIO
     if( File.Exists(path) )
     {
       BinaryFormatter bformatter = new BinaryFormatter();
-      using FileStream fileStrem = File.Open(path, FileMode.Open);
+      using FileStream fileStream = File.Open(path, FileMode.Open);
 
-      T objData = (T)bformatter.Deserialize(fileStrem);
+      T objData = (T)bformatter.Deserialize(fileStream);
 
-      fileStrem.Close();         
+      fileStream.Close();         
       return objData;
     }  
     
@@ -110,11 +110,11 @@ public class FileIO
     if( File.Exists(fullpath) )
     {
       BinaryFormatter bformatter = new BinaryFormatter();
-      using FileStream fileStrem = File.Open(fullpath, FileMode.Open);
+      using FileStream fileStream = File.Open(fullpath, FileMode.Open);
       
-      T objData = (T)bformatter.Deserialize(fileStrem);
+      T objData = (T)bformatter.Deserialize(fileStream);
       
-      fileStrem.Close();         
+      fileStream.Close();         
       return objData;
     }  
     
@@ -130,10 +130,10 @@ public class FileIO
 
     BinaryFormatter bformatter = new BinaryFormatter();
 
-    using FileStream fileStrem = new FileStream(path +"/" + fileName, FileMode.Create);
+    using FileStream fileStream = new FileStream(path +"/" + fileName, FileMode.Create);
 
-    bformatter.Serialize(fileStrem,objData);
-    fileStrem.Close();    
+    bformatter.Serialize(fileStream,objData);
+    fileStream.Close();    
   }
 
   public static T loadBinary<T>( string fileName )
@@ -142,22 +142,22 @@ public class FileIO
 
     BinaryFormatter bformatter = new BinaryFormatter();
 
-    FileStream fileStrem;
+    FileStream fileStream;
 
     // Missing file returns default(T) before anything is opened.
     if ( File.Exists ( path +"/" + fileName ) )
     {
-      fileStrem = new FileStream(path +"/" + fileName, FileMode.Open);
+      fileStream = new FileStream(path +"/" + fileName, FileMode.Open);
     }
     else
     {
       return default(T);
     }
 
-    using ( fileStrem )
+    using ( fileStream )
     {
-      T objData = (T)bformatter.Deserialize(fileStrem);
-      fileStrem.Close();         
+      T objData = (T)bformatter.Deserialize(fileStream);
+      fileStream.Close();         
 
       return objData;
     }
@@ -235,8 +235,6 @@ public class FileIO
       fullPath = _fileName;
     }
 
-    string data = null;
-
     // Adds the extension only if it appears nowhere in the name, e.g. "stage" becomes
     // "stage.json".
     if ( fullPath.IndexOf ( _fileformat ) < 0 )
@@ -246,9 +244,7 @@ public class FileIO
 
     // Always read under persistentDataPath.
     fullPath = Application.persistentDataPath + "/" + fullPath;
-    data = loadFileStream ( fullPath );
-
-    return data;
+    return loadFileStream ( fullPath );
   }
 
   public static bool SaveTextFile ( string _path, string _filename, string _text, string _format = null )

@@ -71,12 +71,11 @@ public class Mission {
         // 마지막 출석과 다르다면 갱신 후 true 를 반환
         // 마지막 출석과 같다면 미션 확인하여 3개 다 성공했다면 true, 아니면 false 반환
 
-        DateTime tmpTime = lastAttendanceTime;
         DateTime now = DateTime.UtcNow;
 
         // A new day is detected by comparing date strings of the UTC times; any differing day,
         // even an earlier one, rolls new missions.
-        if(tmpTime.ToShortDateString() != now.ToShortDateString())
+        if(lastAttendanceTime.ToShortDateString() != now.ToShortDateString())
         {
             lastAttendanceTime = now;
 
@@ -174,16 +173,16 @@ public class Mission {
     /// </summary>
     public void SetNewMission()
     {
-        List<Mission.TYPE> tmpType = new List<Mission.TYPE>();
+        List<Mission.TYPE> candidateTypes = new List<Mission.TYPE>();
 
 
         // 다시 초기화
         alreadyGet = false;
         // 무조건 한개
-        tmpType.Add(TYPE.TOTAL_POINTS);
+        candidateTypes.Add(TYPE.TOTAL_POINTS);
         // 무조건 한개
-        tmpType.Add(TYPE.STREAK);
-        tmpType.Add(TYPE.WINS_COUNT);
+        candidateTypes.Add(TYPE.STREAK);
+        candidateTypes.Add(TYPE.WINS_COUNT);
 
         minTimeAttack = 0;
 
@@ -192,9 +191,9 @@ public class Mission {
             curCount[i] = 0;
 
             // 리스트 왜 Shuffle 없냐
-            int randNum = UnityEngine.Random.Range(0, tmpType.Count);
-            mission[i] = tmpType[randNum];
-            tmpType.RemoveAt(randNum);
+            int randNum = UnityEngine.Random.Range(0, candidateTypes.Count);
+            mission[i] = candidateTypes[randNum];
+            candidateTypes.RemoveAt(randNum);
 
             // TYPE에 따라서 Max 정해버림
             switch (mission[i])
@@ -273,22 +272,22 @@ public class Mission {
             }
         }
             
-        tmpType.Clear();
+        candidateTypes.Clear();
     }
 
     private static T ES2Load<T>(string tag)
     {
-        string prefix = Define.MISSION_FILE + "?encrypt=true";
-        prefix += "&password=" + Define.ENCRYPT_KEY;
+        string path = Define.MISSION_FILE + "?encrypt=true";
+        path += "&password=" + Define.ENCRYPT_KEY;
 
         if (tag != null)
         {
-            prefix += "&tag=" + tag;
+            path += "&tag=" + tag;
         }
 
-        if (ES2.Exists(prefix))
+        if (ES2.Exists(path))
         {
-            return ES2.Load<T>(prefix);
+            return ES2.Load<T>(path);
         }
 
         return default(T);
@@ -296,15 +295,15 @@ public class Mission {
 
     private static void ES2Save<T>(string tag, T value)
     {
-        string prefix = Define.MISSION_FILE + "?encrypt=true";
-        prefix += "&password=" + Define.ENCRYPT_KEY;
+        string path = Define.MISSION_FILE + "?encrypt=true";
+        path += "&password=" + Define.ENCRYPT_KEY;
 
         if (tag != null)
         {
-            prefix += "&tag=" + tag;
+            path += "&tag=" + tag;
         }
 
-        ES2.Save<T>(value, prefix);
+        ES2.Save<T>(value, path);
     }
 
     /// <summary>
@@ -363,24 +362,24 @@ public class Mission {
     public void MissionTimeAttack()
     {
         // 예외처리, 시간공격 아니면 호출 X
-        int tmpTA = 0;
-        bool ret = false;
+        int timeAttackCount = 0;
+        bool hasTimeAttack = false;
         for (int i=0; i<Define.LEN_MISSION; i++)
         {
             if (mission[i] == TYPE.TIME_ATTACK)
             {
-                tmpTA = curCount[i];
-                ret = true;
+                timeAttackCount = curCount[i];
+                hasTimeAttack = true;
             }
         }
-        if (ret == false)
+        if (hasTimeAttack == false)
             return;
         
         // 시간공격에 대한 코드
         DateTime now = DateTime.UtcNow;
         // The first counted win starts the time window; later wins count only before
         // timeAttackEnd.
-        if (tmpTA == 0)
+        if (timeAttackCount == 0)
         {
             // E.g. minTimeAttack 60 sets the end one hour after the first win.
             timeAttackEnd = now + new TimeSpan(0, minTimeAttack, 0);

@@ -228,9 +228,9 @@ public class PanelClear : MonoBehaviour {
     }
     public void OnGoGame() {
         iTween.MoveTo(gameObject, iTween.Hash("position", outTransform.position, "time", 0.5f));
-        GameObject tGo_Age = PlayManager.Instance.ageManager.GetSelectedAgeObject();
+        GameObject city = PlayManager.Instance.ageManager.GetSelectedAgeObject();
         iTween.ScaleTo(PlayManager.Instance.cityBG, iTween.Hash("scale", new Vector3(1, 1, 1), "time", 0.5f, "easetype", "easeInQuad"));
-        iTween.MoveTo(tGo_Age, iTween.Hash("position", PlayManager.Instance.posOriCity, "time", 0.5f, "easetype", "easeInQuad"));
+        iTween.MoveTo(city, iTween.Hash("position", PlayManager.Instance.posOriCity, "time", 0.5f, "easetype", "easeInQuad"));
         StartCoroutine(_GoGame());
     }
     IEnumerator _GoGame() {
@@ -345,7 +345,7 @@ public class PanelClear : MonoBehaviour {
         }
     }
 
-    public void LandMarkCompleteed(Age.TYPE age, int landmark) {
+    public void LandMarkCompleted(Age.TYPE age, int landmark) {
         isRemainScore = true;
         textTopic.text = TextLocalization.GetLocalText("LANDMARK_" + (int)age + "_" + landmark);
 
@@ -429,9 +429,6 @@ public class PanelClear : MonoBehaviour {
 
     }
     IEnumerator ScreenShotCity() {
-        bool isbonus = btnScore2X.activeSelf;
-        bool isGoGame = btnGoGame.activeSelf;
-        bool isOpenNextAge = btnOpenNextAge.activeSelf;
         // The share bonus is offered only once per day and only while the share-point button is
         // visible; the other buttons are hidden so they can't be pressed during the share.
         if (!TotalManager.instance.userData.isTodayShare && btnSharePoint.activeSelf) {

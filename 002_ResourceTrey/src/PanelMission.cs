@@ -47,7 +47,7 @@ public class PanelMission : MonoBehaviour
         int clearCount = 0;
         // There are exactly three missions; the icon, gauge and text arrays must hold at least
         // three entries.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < Define.LEN_MISSION; i++)
         {
             bool bClear = false;
             // A mission counts as cleared once its count reaches or passes its target.
@@ -76,7 +76,7 @@ public class PanelMission : MonoBehaviour
             textMissionClear.SetActive(true);
             btnReward.gameObject.SetActive(false);
         }
-        else if(clearCount < 3)
+        else if(clearCount < Define.LEN_MISSION)
         {
             btnReward.interactable = false;
             iconGift.color = new Color(0.5f, 0.5f, 0.5f);

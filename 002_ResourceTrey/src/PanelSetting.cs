@@ -32,8 +32,6 @@ public class PanelSetting : MonoBehaviour
 
     public bool isRestart;
 
-    private static Dictionary<string, int> ri;
-
     System.Action<bool> facebookLoginHandler;
 
     /// <summary>
@@ -224,7 +222,7 @@ public class PanelSetting : MonoBehaviour
         }
         else
         {
-            if (code == 0)
+            if (code == TextLocalization.LANGUAGE_CODE.EN)
             {
                 code = TextLocalization.LANGUAGE_CODE.JP;
             }

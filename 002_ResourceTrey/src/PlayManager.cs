@@ -150,8 +150,6 @@ public class PlayManager : MonoBehaviour
 		}
 	}
 
-	private static System.Action cachedAction1,cachedAction2,cachedAction3;
-
 	void Start ()
 	{
         AudioManager.instance.SetVolume(1);
@@ -323,8 +321,7 @@ public class PlayManager : MonoBehaviour
 	}
 
     public void CheckNShowMission(){
-		bool result = TotalManager.instance.mission.CheckNewMission();
-		if (result) {			
+		if (TotalManager.instance.mission.CheckNewMission()) {			
 			Instantiate (PanelMissionUI, popupCanvas.transform);
 		}
     }
@@ -566,7 +563,7 @@ public class PlayManager : MonoBehaviour
 
 			// The block bonus is 20% of the score, e.g. 1000 points gives 200, but the block that
 			// follows always zeroes it, so only time and streak bonuses add to the gain.
-			int bonusBNBlock = (int)((float)curScore * 0.2f);
+			int bonusBNBlock = (int)(curScore * 0.2f);
 			if (BoardManager.Instance.difficulty == 0)
 			{
 				// Difficulty 0 doubles the time bonus and difficulty 1 multiplies it by 1.5 (e.g.
@@ -584,7 +581,7 @@ public class PlayManager : MonoBehaviour
 
 			// The streak bonus is a fraction of the raw score, so a factor of 0.1 on 1000 points
 			// adds 100; the streak was already incremented in Victory before this runs.
-			int bonusBNStreak = (int)( TotalManager.instance.GetStreakBonus () * (float)curScore);
+			int bonusBNStreak = (int)( TotalManager.instance.GetStreakBonus () * curScore);
 			gainFromCurGame = curScore + bonusBNTime + bonusBNBlock + bonusBNStreak;
 			TotalManager.instance.mission.MissionPoint (gainFromCurGame);
 			
@@ -673,36 +670,36 @@ public class PlayManager : MonoBehaviour
 			TotalManager.instance.userData.curAge += 1;
 			TotalManager.instance.userData.curLandmark = 0;
 			TotalManager.instance.userData.curLandmarkPoint = 0;
-			string afid = string.Empty;
+			string eventToken = string.Empty;
 			switch (TotalManager.instance.userData.curAge) {
 			case Age.TYPE.STONE_AGE:
 				break;
 			case Age.TYPE.MIDDLE_AGE:
 				GameService.instance.UnlockAchievement ("ACHIEVEMENT_ID_MIDDLE_AGE");
-				afid = "ADJUST_EVENT_TOKEN_MIDDLE_AGE";
+				eventToken = "ADJUST_EVENT_TOKEN_MIDDLE_AGE";
 				break;
 			// Global age unlocks no achievement, only the tracking event.
 			case Age.TYPE.INDUSTRIAL_AGE:
 				GameService.instance.UnlockAchievement ("ACHIEVEMENT_ID_INDUSTRIAL_AGE");
-				afid = "ADJUST_EVENT_TOKEN_INDUSTRIAL_AGE";
+				eventToken = "ADJUST_EVENT_TOKEN_INDUSTRIAL_AGE";
 				break;
 			case Age.TYPE.GLOBAL_AGE:
-				afid = "ADJUST_EVENT_TOKEN_GLOBAL_AGE";
+				eventToken = "ADJUST_EVENT_TOKEN_GLOBAL_AGE";
 				break;
 			case Age.TYPE.RELAXATION_AGE:
 				GameService.instance.UnlockAchievement ("ACHIEVEMENT_ID_RELAXATION_AGE");
-				afid = "ADJUST_EVENT_TOKEN_RELAXATION_AGE";
+				eventToken = "ADJUST_EVENT_TOKEN_RELAXATION_AGE";
 				break;
 			// Reaching MAX means every age is done; this sends its own tracking event but unlocks
 			// no achievement.
 			case Age.TYPE.MAX:
-				afid = "ADJUST_EVENT_TOKEN_ALL_AGES";
+				eventToken = "ADJUST_EVENT_TOKEN_ALL_AGES";
 				break;
 			}
 			// Only ages that set a token send an Adjust event; Stone Age and unknown values send
 			// none.
-			if (afid.CompareTo (string.Empty) != 0) {
-				com.adjust.sdk.AdjustEvent _event = new com.adjust.sdk.AdjustEvent (afid);
+			if (eventToken.CompareTo (string.Empty) != 0) {
+				com.adjust.sdk.AdjustEvent _event = new com.adjust.sdk.AdjustEvent (eventToken);
 				com.adjust.sdk.Adjust.trackEvent (_event);
 			}
 			curScore = 0;            
@@ -777,7 +774,7 @@ public class PlayManager : MonoBehaviour
 
 	private void GameOver(){
 		SetState (STATE.GAMEOVER);
-		GameObject go = Instantiate (gameoverUI,UICanvasOver.transform);
+		Instantiate (gameoverUI,UICanvasOver.transform);
 	}
 
 	IEnumerator _GameOver (){
@@ -905,8 +902,8 @@ public class PlayManager : MonoBehaviour
 	public void AddContinueTime(){
 		// A continue replaces the max with 30 seconds, so the bar ratio and alarm threshold use 30
 		// from then on.
-		remainTimeMax = 30;
-        AddTimeBonus(30);
+		remainTimeMax = Define.CONTINUE_TIME;
+        AddTimeBonus(Define.CONTINUE_TIME);
         alarm.transform.SetParent(UICanvas.transform);
         StartCoroutine(_AddContinueTime());
 	}
@@ -916,14 +913,14 @@ public class PlayManager : MonoBehaviour
         yield return new WaitForEndOfFrame();
         // This animates the bar from empty to full over 1 second; the state turns back to PLAY
         // after the animation so the clock does not run meanwhile.
-        iTween.ValueTo(this.gameObject, iTween.Hash("from", 0, "to", 30, "time", 1f, "onupdate", "_UpdateTimeBar", "onupdatetarget", this.gameObject));
+        iTween.ValueTo(this.gameObject, iTween.Hash("from", 0, "to", Define.CONTINUE_TIME, "time", 1f, "onupdate", "_UpdateTimeBar", "onupdatetarget", this.gameObject));
         yield return new WaitForSeconds(1.2f);
         alarm.transform.SetParent(PanelInGameUI.transform);
         SetState(STATE.PLAY);
     }
 
 	public void _UpdateTimeBar(float amount){
-		remainTimeBar.fillAmount = amount / 30f;
+		remainTimeBar.fillAmount = amount / Define.CONTINUE_TIME;
 		remainText.text = (int)amount + "\"";
 	}
 
@@ -1116,7 +1113,7 @@ public class PlayManager : MonoBehaviour
             return;
         StartCoroutine(_WaitItem());
         nowHint = true;
-		TotalManager.instance.userData.items [1] -= 1;        
+		TotalManager.instance.userData.items[(int)UserData.ITEM.HINT] -= 1;        
 		BoardManager.Instance.Hint();		
         UpdateItem();
         TotalManager.instance.userData.Save();
@@ -1124,7 +1121,7 @@ public class PlayManager : MonoBehaviour
 
 	public void OnLandMarkUpgrade(){
 		SetState (STATE.LANDMARK_UPGRADE);
-		_clearView.LandMarkCompleteed (TotalManager.instance.userData.curAge, TotalManager.instance.userData.curLandmark);
+		_clearView.LandMarkCompleted (TotalManager.instance.userData.curAge, TotalManager.instance.userData.curLandmark);
 		
 		ageManager.BuildLandMark ();
 	}
@@ -1297,7 +1294,7 @@ public class PlayManager : MonoBehaviour
 			if (reserveAdBalloon <= 0) {
 				// Balloons spawn every 45 seconds of unpaused play; no balloon spawns while a
 				// popup is open.
-				reserveAdBalloon = 45f;
+				reserveAdBalloon = Define.AD_BALLOON;
 				CreateAdBalloon ();
 			}
 		}

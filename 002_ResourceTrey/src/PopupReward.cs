@@ -45,14 +45,14 @@ public class PopupReward : MonoBehaviour
     /// Fills the next card slot from the left and credits the item at once; more calls than there
     /// are cards run past the end of the arrays.
     /// </summary>
-    public void AddReward(RewardTable rewards)
+    public void AddReward(RewardTable reward)
     {
         //왼쪽에서 부터 하나씩 생성함.
         card[cnt].SetActive(true);
         Image icon_image = icon[cnt];
         Text text_value = textNum[cnt];
 
-        switch (rewards.type)
+        switch (reward.type)
         {
             case RewardCard.Reward.SHUFFLE:
                 icon_image.sprite = Resources.Load<Sprite>("IngameUI/DailyShuffle");
@@ -64,18 +64,18 @@ public class PopupReward : MonoBehaviour
                 icon_image.sprite = Resources.Load<Sprite>("IngameUI/DailyWand");
                 break;
         }
-        text_value.text = "" + rewards.value;
+        text_value.text = "" + reward.value;
         cnt++;
 
         // The reward type is used as an index into items, so SHUFFLE, HINT and MAGIC must keep the
         // values 0 to 2.
-        TotalManager.instance.userData.items[(int)rewards.type] += rewards.value;
+        TotalManager.instance.userData.items[(int)reward.type] += reward.value;
         PlayManager.Instance.UpdateItem();
     }
 
     public virtual void OnCloseAction()
     {
-        // Restores state and saves user data before the object is destroyed, so the rewards just
+        // Restores state and saves user data before the object is destroyed, so the reward just
         // credited are kept.
         PlayManager.Instance.state = prevState;
         TotalManager.instance.userData.Save();

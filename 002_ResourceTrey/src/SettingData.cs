@@ -36,8 +36,7 @@ public class SettingData  {
             isSoundFX = ES2Load<bool>("isSoundFX");
             isBGFX = ES2Load<bool>("isBGFX");
             isTuto = ES2Load<bool>("isTuto");
-            string str = ES2Load<string>("timeAdsOpen");
-            timeAdsOpen = DateTime.Parse(str);
+            timeAdsOpen = DateTime.Parse(ES2Load<string>("timeAdsOpen"));
             facebookID = ES2Load<string>("facebookID");
             isPolicy = ES2Load<bool>("isPolicy", false);
             isReview = ES2Load<bool>("isReview", false);
@@ -77,7 +76,7 @@ public class SettingData  {
         return default(T);
     }
 
-    static T ES2Load<T>(string tag, T value)
+    static T ES2Load<T>(string tag, T defaultValue)
     {
         string url = "setting.dat" + "?encrypt=true" + "&password=" + "YOUR_SAVE_PASSWORD";
         if (tag != null)
@@ -90,7 +89,7 @@ public class SettingData  {
             return ES2.Load<T>(url);
         }
 
-        return value;
+        return defaultValue;
     }
 
     static void ES2Save<T>(string tag, T value)

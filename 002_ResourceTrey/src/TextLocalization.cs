@@ -106,15 +106,15 @@ public class TextLocalization : MonoBehaviour
     /// Persists the choice in setting.dat so LoadLanguage restores it on the next run; text already
     /// shown is not refreshed.
     /// </summary>
-    public static void SetCurLanguage(LANGUAGE_CODE _index)
+    public static void SetCurLanguage(LANGUAGE_CODE language)
     {
-        curLanguage = _index;
+        curLanguage = language;
 
-        string local = "setting.dat?tag=curLanguage";
-        ES2.Save((int)curLanguage, local);
+        string path = "setting.dat?tag=curLanguage";
+        ES2.Save((int)curLanguage, path);
     }
 
-    public static string GetLanguageText(LANGUAGE_CODE _index)
+    public static string GetLanguageText(LANGUAGE_CODE language)
     {
         if(isLoaded==false)
         {
@@ -123,7 +123,7 @@ public class TextLocalization : MonoBehaviour
 
         if (localizationTextJson.Keys.Contains("LANGUAGE_NAME"))
         {
-            return (string)localizationTextJson["LANGUAGE_NAME"][codeLanguage[(int)_index]];
+            return (string)localizationTextJson["LANGUAGE_NAME"][codeLanguage[(int)language]];
         }
 
         return string.Empty;
@@ -143,8 +143,7 @@ public class TextLocalization : MonoBehaviour
 
     public static void LoadLanguage()
     {
-        JsonData orgJson = JsonIO.getFileToJsonData("Data/language");
-        localizationTextJson = orgJson["LANGUAGE"];
+        localizationTextJson = JsonIO.getFileToJsonData("Data/language")["LANGUAGE"];
 
         codeLanguage = new string[(int)LANGUAGE_CODE.MAX];
         defaultLocalizationNodes = new LocalNode[(int)LANGUAGE_CODE.MAX];
@@ -160,10 +159,10 @@ public class TextLocalization : MonoBehaviour
         defaultLocalizationNodes[(int)LANGUAGE_CODE.KR].font = Resources.Load<Font>("Fonts/jua");
         defaultLocalizationNodes[(int)LANGUAGE_CODE.JP].font = Resources.Load<Font>("Fonts/Meiryo");
 
-        string local = "setting.dat?tag=curLanguage";
+        string path = "setting.dat?tag=curLanguage";
         // On first run the language follows the device, with English for anything other than
         // Korean or Japanese.
-        if (!ES2.Exists(local))
+        if (!ES2.Exists(path))
         {
             switch(Application.systemLanguage)
             {
@@ -186,13 +185,12 @@ public class TextLocalization : MonoBehaviour
                     break;
             }
             
-            ES2.Save((int)curLanguage, local);
+            ES2.Save((int)curLanguage, path);
         }
         else
         {
             // The stored int is cast back unchecked, so it must lie between 0 and MAX-1.
-            int index = ES2.Load<int>(local);
-            curLanguage = (LANGUAGE_CODE)(index);
+            curLanguage = (LANGUAGE_CODE)ES2.Load<int>(path);
         }
 
         isLoaded = true;
@@ -218,8 +216,6 @@ public class TextLocalization : MonoBehaviour
         fText.verticalOverflow = VerticalWrapMode.Overflow;
         float width = fText.preferredWidth;
         float rWidth = rTrans.rect.size.x;
-        float height = fText.preferredHeight;
-        float rHeight = rTrans.rect.size.y;
 
         if (initScaleX == 0)
             initScaleX = rTrans.localScale.x;

@@ -6,9 +6,9 @@ public class TotalManagerCreator : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        TotalManager go = GameObject.FindObjectOfType(typeof(TotalManager)) as TotalManager;
+        TotalManager existing = GameObject.FindObjectOfType(typeof(TotalManager)) as TotalManager;
 
-        if (go == null)
+        if (existing == null)
         {
             gameObject.AddComponent(typeof(TotalManager));
         }

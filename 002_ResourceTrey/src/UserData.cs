@@ -38,9 +38,9 @@ public class UserData
         curLandmark = 0;
         curLandmarkPoint = 0;
         curStreak = 0;
-        items[ ( int )ITEM.SHUFFLE ] = 5;
-        items[ ( int )ITEM.HINT ] = 5;
-        items[ ( int )ITEM.MAGIC ] = 5;
+        items[ ( int )ITEM.SHUFFLE ] = Define.INIT_SHUFFLE_ITEM;
+        items[ ( int )ITEM.HINT ] = Define.INIT_HINT_ITEM;
+        items[ ( int )ITEM.MAGIC ] = Define.INIT_MAGIC_ITEM;
         bestScore = 0;
         totalScore = 0;
         noAds = false;
@@ -242,7 +242,7 @@ public class UserData
     /// <summary>
     /// Returns the given fallback when the tag is absent, instead of default(T).
     /// </summary>
-    private static T ES2Load<T>(string tag, T value)
+    private static T ES2Load<T>(string tag, T defaultValue)
 	{
 		string fullTag = "save.dat?encrypt=true&password=YOUR_SAVE_PASSWORD";
 		if (tag != null)
@@ -255,7 +255,7 @@ public class UserData
 		{
 			return ES2.Load<T>(fullTag);
 		}
-		return value;
+		return defaultValue;
 	}
 
 	private static T ES2Load<T>(string tag)

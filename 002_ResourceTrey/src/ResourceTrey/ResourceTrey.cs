@@ -13,16 +13,15 @@ namespace ResourceTrey
         /// Passes straight to Resources.Load: the path is relative to a Resources folder, without
         /// extension, and null comes back if nothing matches.
         /// </summary>
-        public static T Load<T>(string s) where T : UnityEngine.Object
+        public static T Load<T>(string path) where T : UnityEngine.Object
         {
-            var obj = Resources.Load<T>(s);
-            return obj;
+            return Resources.Load<T>(path);
         }
     
         public static void Clear()
         {
 
-            var destroyalbeRef = trey.Where(item => item.Value.IsAlive).ToDictionary(i => i.Key);
+            var destroyableRef = trey.Where(item => item.Value.IsAlive).ToDictionary(i => i.Key);
 
         }
 
