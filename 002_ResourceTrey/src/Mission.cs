@@ -97,7 +97,6 @@ public class Mission {
         {
             bool succ = true;
             int cntForBtnText = 0;
-            PlayManager.Instance.lbMissionBtn.text = cntForBtnText + " / 3";
             for(int i=0; i<Define.LEN_MISSION; i++)
             {
                 // Counts every completed mission, in any order.
@@ -109,8 +108,8 @@ public class Mission {
 
                 // 성공한 미션의 수
                 cntForBtnText++;
-                PlayManager.Instance.lbMissionBtn.text = cntForBtnText + " / 3";
             }
+            PlayManager.Instance.lbMissionBtn.text = cntForBtnText + " / 3";
 
             return succ;
         }

@@ -92,9 +92,9 @@ public class PanelCloudSave : MonoBehaviour
         Destroy(loading);
         loading = null;
         PlayManager.Instance.isLoading = false;
-        EFDebug.Log("CB_FirebaseGetData : " + result);
+        EFDebug.Log("CB_FirebaseSetData : " + result);
         if (result) {
-            EFDebug.Log("CB_FirebaseGetData : UploadCloudSave");
+            EFDebug.Log("CB_FirebaseSetData : UploadCloudSave");
             int tAge = (int)TotalManager.instance.userData.curAge;
             int tLand = TotalManager.instance.userData.curLandmark;
             if (tAge >= (int)Age.TYPE.MAX) {
